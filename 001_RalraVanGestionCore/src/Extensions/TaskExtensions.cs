@@ -1,0 +1,54 @@
+using MvvmCross;
+using MvvmCross.Plugin.Messenger;
+using RalraVan.Gestion.Core.Exceptions;
+using RalraVan.Gestion.Core.Helpers.Logger;
+using RalraVan.Gestion.Core.Messages;
+using System;
+using System.Threading.Tasks;
+
+namespace RalraVan.Gestion.Core.Extensions
+{
+    public static class TaskExtensions
+    {
+        public static void Forget(this Task task, bool configureAwait = true)
+        {
+            // ConfigureAwait only creates an awaitable, and its result is discarded. The task is
+            // neither awaited nor observed.
+            task.ConfigureAwait(configureAwait);
+        }
+
+        /// <summary>
+        /// async void, so exceptions must all be caught here. Any that escaped would go to the
+        /// synchronization context and could crash the app.
+        /// </summary>
+        public static async void RunInSandbox(Task task)
+        {
+            try
+            {
+                // Returns control to the caller before waiting on the task.
+                await Task.Yield();
+                await task.ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+               // Compares exact types, so subclasses of these two exceptions are still reported.
+               if(ex.GetType() != typeof(NoInternetException) && ex.GetType() != typeof(OperationCanceledException))
+                    Logger.Report(ex, "Exc. executing task", "Inside TaskExtensions");
+            }
+        }
+
+        public static async void RunInSandbox(Task task, Action<Exception> onException)
+        {
+            try
+            {
+                await Task.Yield();
+                await task.ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                // An exception thrown by onException escapes the async void method.
+                onException(ex);
+              }
+        }
+    }
+}

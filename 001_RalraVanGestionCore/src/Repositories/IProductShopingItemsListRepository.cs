@@ -1,0 +1,16 @@
+using RalraVan.Gestion.Core.Models;
+using System.Threading.Tasks;
+
+namespace RalraVan.Gestion.Core.Repositories
+{
+    /// <summary>
+    /// Holds a single shopping trolley record, so the getters take no key.
+    /// </summary>
+    public interface IProductShopingItemsListRepository : ISQLiteRepository<ProductShopingItemsList>
+    {
+       Task<ProductShopingItemsList> GetItemAsync();
+       Task PersistItemAsync(ProductShopingItemsList productListTest);
+       Task UpdateItemAsync(ProductShopingItemsList productListTest);
+       Task DeleteItemAsync();
+    }
+}
