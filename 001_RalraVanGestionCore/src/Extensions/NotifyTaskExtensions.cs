@@ -9,10 +9,10 @@ namespace RalraVan.Gestion.Core.Extensions
         /// <summary>
         /// True when there is no task yet or the task has finished, in any final state.
         /// </summary>
-        public static bool CanExecuteTaskCompletion(MvxNotifyTask taskCompletion)
+        public static bool CanExecuteTaskCompletion(this MvxNotifyTask taskCompletion)
             => taskCompletion == null|| !taskCompletion.IsNotCompleted ;
 
-        public static bool CanExecuteTaskCompletion(MvxNotifyTask taskCompletion, Func<bool> canExecuteCustom)
+        public static bool CanExecuteTaskCompletion(this MvxNotifyTask taskCompletion, Func<bool> canExecuteCustom)
             => taskCompletion == null || !taskCompletion.IsNotCompleted && canExecuteCustom();
 
         /// <summary>

@@ -2,7 +2,6 @@ using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using RalraVan.Gestion.Core.Exceptions;
 using RalraVan.Gestion.Core.Helpers.Logger;
-using RalraVan.Gestion.Core.Messages;
 using System;
 using System.Threading.Tasks;
 
@@ -21,7 +20,7 @@ namespace RalraVan.Gestion.Core.Extensions
         /// async void, so exceptions must all be caught here. Any that escaped would go to the
         /// synchronization context and could crash the app.
         /// </summary>
-        public static async void RunInSandbox(Task task)
+        public static async void RunInSandbox(this Task task)
         {
             try
             {
@@ -37,7 +36,7 @@ namespace RalraVan.Gestion.Core.Extensions
             }
         }
 
-        public static async void RunInSandbox(Task task, Action<Exception> onException)
+        public static async void RunInSandbox(this Task task, Action<Exception> onException)
         {
             try
             {

@@ -7,6 +7,8 @@ namespace RalraVan.Gestion.Core.Handlers
     {
         void Show(string title, string body, int id = 0);
 
+        void Show(string title, string body, Enums.NotificationType notificationType);
+
         void Cancel(int id);
     }
 }

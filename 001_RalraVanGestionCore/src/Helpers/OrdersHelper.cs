@@ -198,6 +198,9 @@ namespace RalraVan.Gestion.Core.Helpers
             orderList.OrdersRemarks = remarks;
             orderList.TotalAmount = totalAmount;
 
+            // Updating the list with children writes only its orders' links, so the edited order
+            // is written itself.
+            await orderRepository.UpdateOrderAsync(ordersToList);
             await ordersListRepository.UpdateOrdersListWithChildrenAsync(orderList);
         }
 

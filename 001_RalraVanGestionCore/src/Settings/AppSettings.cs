@@ -5,7 +5,7 @@ namespace RalraVan.Gestion.Core.Settings
     /// name, so renaming a property changes the key and drops the value already saved on the
     /// device.
     /// </summary>
-    public class AppSettings : IAppSettings
+    public class AppSettings : IAppSettings, Repositories.IUserSettings
     {
         public long CurrentUserId
         {

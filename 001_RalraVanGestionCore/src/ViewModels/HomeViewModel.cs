@@ -8,8 +8,6 @@ using Refit;
 using RalraVan.Gestion.Core.Commands;
 using RalraVan.Gestion.Core.Extensions;
 using RalraVan.Gestion.Core.Helpers;
-using RalraVan.Gestion.Core.Messages;
-using RalraVan.Gestion.Core.Models.WebService;
 using RalraVan.Gestion.Core.NavigationArgs;
 using RalraVan.Gestion.Core.Repositories;
 using RalraVan.Gestion.Core.Services;

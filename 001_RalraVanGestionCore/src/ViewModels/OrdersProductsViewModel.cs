@@ -48,6 +48,7 @@ namespace RalraVan.Gestion.Core.ViewModels
         private bool makeMultiSelect = true;
         private string stockOptionSelected;
         private int defaultStockOptionSelected;
+        private int defaultWorkItemSelected;
         private string codeDescriptionFilter;
         private SandboxedCommand applyFilterCommand;
         private SandboxedCommand clearFilterCommand;
@@ -232,6 +233,19 @@ namespace RalraVan.Gestion.Core.ViewModels
                     return;
                 defaultStockOptionSelected = value;
                 RaisePropertyChanged(() => DefaultStockOptionSelected);
+            }
+        }
+
+        // Index in WorkItems of the picker's starting choice: 0, the "All" entry added in Prepare.
+        public int DefaultWorkItemSelected
+        {
+            get => defaultWorkItemSelected;
+            set
+            {
+                if (defaultWorkItemSelected == value)
+                    return;
+                defaultWorkItemSelected = value;
+                RaisePropertyChanged(() => DefaultWorkItemSelected);
             }
         }
 

@@ -3,7 +3,6 @@ using RalraVan.Gestion.Core.Commands;
 using RalraVan.Gestion.Core.Resources;
 using RalraVan.Gestion.Core.ViewModels;
 using RalraVan.Gestion.UI.Components;
-using RalraVan.Gestion.UI.Resources;
 using Xamarin.Forms;
 
 namespace RalraVan.Gestion.UI.Views

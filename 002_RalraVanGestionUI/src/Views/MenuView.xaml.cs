@@ -7,16 +7,11 @@ using System;
 using MvvmCross;
 using MvvmCross.ViewModels;
 using RalraVan.Gestion.Core.Commands;
-using RalraVan.Gestion.Core.Interfaces;
-using RalraVan.Gestion.Core.Specs;
-using RalraVan.Gestion.Core.Utils;
 using MvvmCross.Binding.BindingContext;
-using RalraVan.Gestion.Core.Models.Entities;
 using Xamarin.Essentials;
 
 namespace RalraVan.Gestion.UI.Views
 {
-    [XamlFilePath("Views/MenuView.xaml")]
     [MvxMasterDetailPagePresentation(MasterDetailPosition.Master)]
     public partial class MenuView : BaseContentPage<MenuViewModel>
     {

@@ -51,6 +51,8 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         /// </summary>
         public string VersionNumber => AppInfo.VersionString;
 
+        public virtual string Title => null;
+
         private bool _makeMultiSelect;
 
         public bool MakeMultiSelect

@@ -1,4 +1,3 @@
-using RalraVan.Gestion.UI.Components.Generic;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

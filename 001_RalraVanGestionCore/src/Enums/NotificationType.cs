@@ -1,0 +1,7 @@
+namespace RalraVan.Gestion.Core.Enums
+{
+    public enum NotificationType
+    {
+        Info
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalraVan.Gestion.Core.Models
+{
+    public class UnauthorizedErrorResponse
+    {
+        public UnauthorizedResponse Error { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using RalraVan.Gestion.Core.Models;
+
+namespace RalraVan.Gestion.Core.NavigationArgs
+{
+    public class TicketDetailsViewModelArgs
+    {
+        public SupportTicket TicketDetails { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalraVan.Gestion.Core.Providers
+{
+    public interface ITurnosLocalProvider : ITurnosProvider
+    {
+    }
+}

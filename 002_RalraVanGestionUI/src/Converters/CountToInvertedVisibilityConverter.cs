@@ -1,0 +1,23 @@
+using System;
+using System.Globalization;
+using System.Collections;
+using Xamarin.Forms;
+
+namespace RalraVan.Gestion.UI.Converters
+{
+    /// <summary>
+    /// True when the collection has items, e.g. to show a list and its header only when there is something in it.
+    /// </summary>
+    public class CountToInvertedVisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is ICollection items && items.Count > 0;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

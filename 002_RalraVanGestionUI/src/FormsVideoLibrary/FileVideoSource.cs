@@ -1,0 +1,10 @@
+namespace RalraVan.Gestion.UI.FormsVideoLibrary
+{
+    /// <summary>
+    /// A video kept in a file on the device.
+    /// </summary>
+    public class FileVideoSource
+    {
+        public string File { get; set; }
+    }
+}
