@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using PhoneStandIn;
 using RalraVan.Gestion.Core;
 using RalraVan.Gestion.Core.ViewModels;
+using Xamarin.Essentials;
 
 namespace RalraVan.Gestion.App
 {
@@ -32,6 +34,9 @@ namespace RalraVan.Gestion.App
         public static async Task<Setup> StartAsync(string apiUrl)
         {
             Constants.BASE_URL = Constants.TURNOS_BASE_URL = apiUrl;
+            // The app's documents folder, where Core keeps its SQLite file, is on the device.
+            Environment.SetEnvironmentVariable("HOME", DeviceStandIn.Folder);
+            Directory.CreateDirectory(Path.Combine(DeviceStandIn.Folder, "Documents"));
             Phone.Init();
             var setup = new Setup();
             setup.Initialize();

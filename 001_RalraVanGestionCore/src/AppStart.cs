@@ -4,6 +4,7 @@ using MvvmCross.ViewModels;
 using MvvmCross.Navigation;
 using RalraVan.Gestion.Core.Settings;
 using RalraVan.Gestion.Core.Services;
+using RalraVan.Gestion.Core.Exceptions;
 
 namespace RalraVan.Gestion.Core
 {
@@ -21,7 +22,14 @@ namespace RalraVan.Gestion.Core
 
         protected override Task NavigateToFirstViewModel(object hint = null)
         {
-            authenticationService.GetApiVersionAsync().ConfigureAwait(false);
+            // Offline, the local provider throws at the call; the ping's result is ignored, so the start goes on.
+            try
+            {
+                authenticationService.GetApiVersionAsync().ConfigureAwait(false);
+            }
+            catch (NoInternetException)
+            {
+            }
             if (appSettings.IsLoggedIn && appSettings.KeepLoggedIn)
             {
                 return NavigationService.Navigate<MainViewModel>();

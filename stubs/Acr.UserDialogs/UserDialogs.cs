@@ -71,10 +71,11 @@ namespace Acr.UserDialogs
 
         public IDisposable Alert(AlertConfig config) => Alert(config.Message, config.Title, config.OkText);
 
-        public Task AlertAsync(string message, string title = null, string okText = null)
+        public async Task AlertAsync(string message, string title = null, string okText = null)
         {
             Alert(message, title, okText);
-            return Task.CompletedTask;
+            // The user taps OK once the dialog is up: never within the work that showed it.
+            await Task.Yield();
         }
 
         public Task<bool> ConfirmAsync(ConfirmConfig config) => ConfirmAsync(config.Message, config.Title, config.OkText, config.CancelText);

@@ -159,6 +159,8 @@ namespace RalraVan.Gestion.Backend
                     return Results.Json(new VoucherPdfResponse { URLDownLoad = url, FileName = file.FileName });
                 }
             });
+            // A row with no letter (the opening balance) leaves an empty segment the route above cannot match: no file either.
+            api.MapGet("/archivodescarga/{branchOfficeId}/{voucherTypeId}/{**rest}", () => Results.Content("null", "application/json"));
             api.MapGet("/archivos/{key}/{fileName}", (string key, string fileName) =>
             {
                 lock (s) return s.Pdfs.TryGetValue(key, out var file) && file.FileName == fileName ? Results.File(file.Content, file.ContentType, file.FileName) : Results.NotFound();

@@ -34,6 +34,9 @@ namespace MvvmCross.Commands
                 return;
             }
             var type = typed.GenericTypeArguments[0];
+            // A XAML CommandParameter comes as text ("-1"); it is converted to T as MvvmCross does.
+            if (parameter is string text && type.IsPrimitive)
+                parameter = Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
             typed.GetMethod(nameof(Execute)).Invoke(this, BindingFlags.DoNotWrapExceptions, null,
                 new[] { parameter ?? (type.IsValueType ? Activator.CreateInstance(type) : null) }, null);
         }

@@ -62,7 +62,7 @@ namespace MvvmCross.Navigation
         Task<bool> ChangePresentation(MvxPresentationHint hint, CancellationToken cancellationToken = default);
     }
 
-    /// <summary>Loads the view model (construct, Prepare, Initialize awaited), then has the presenter show its page.</summary>
+    /// <summary>Loads the view model (construct, Prepare, Initialize started), has the presenter show its page, then awaits Initialize.</summary>
     public class MvxNavigationService : IMvxNavigationService
     {
         readonly IMvxViewModelLoader loader;
@@ -87,8 +87,10 @@ namespace MvvmCross.Navigation
         {
             var requested = Interlocked.Increment(ref order);
             var viewModel = load();
+            // As in MvvmCross, the page is shown while Initialize runs, so Initialize can close it.
+            var shown = await presenter.Show(viewModel, requested);
             await viewModel.InitializeTask.TaskCompleted;
-            return await presenter.Show(viewModel, requested);
+            return shown;
         }
 
         public Task<bool> Close(IMvxViewModel viewModel) => presenter.Close(viewModel);

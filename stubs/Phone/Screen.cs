@@ -1,5 +1,5 @@
 // Stands in for the phone's screen and the user's finger: prints the page shown as text (its title, labels,
-// entries, pickers, buttons, switches, the rows of its lists, then the dialogs recorded since the last print
+// entries, pickers, buttons, switches, the rows, header and footer of its lists, then the dialogs recorded since the last print
 // and the notifications shown), finds what is shown, taps and types. Like a list renderer, it creates the rows of a CollectionView from
 // its ItemTemplate. The members without a Task run on the main thread only.
 using System;
@@ -59,7 +59,7 @@ namespace PhoneStandIn
             switch (element)
             {
                 case ListView list:
-                    return Enumerable.Range(0, list.TemplatedItems.Count).Select(i => (Element)list.TemplatedItems[i]).ToList();
+                    return Enumerable.Range(0, list.TemplatedItems.Count).Select(i => (Element)list.TemplatedItems[i]).Prepend(list.HeaderElement).Append(list.FooterElement).Where(e => e != null).ToList();
                 case ItemsView items:
                     return Rows(items);
                 case Picker _:
@@ -142,7 +142,7 @@ namespace PhoneStandIn
             bool list = element is ItemsView || element is ListView;
             foreach (var child in Children(element))
             {
-                if (list)
+                if (list && !(element is ListView lv && (child == lv.HeaderElement || child == lv.FooterElement)))
                     text.Append("  * ").AppendLine(string.Join(" | ", Walk(child).Select(Line).Where(l => l != null)));
                 else
                     Print(child, text);

@@ -41,7 +41,6 @@ namespace RalraVan.Gestion.Tests
         public async Task Restart()
         {
             DeviceStandIn.Folder = Device;
-            Environment.SetEnvironmentVariable("HOME", Device);
             UserDialogs.Instance.Clear();
             await App.Program.StartAsync(Backend.Urls.First() + "/gestion/api");
             await Phone.WaitSettled();

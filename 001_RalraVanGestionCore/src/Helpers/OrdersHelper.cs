@@ -230,7 +230,8 @@ namespace RalraVan.Gestion.Core.Helpers
 
         public async Task DeleteOrderList(long orderListId)
         {
-            var dbOrdersList = await ordersListRepository.GetOrdersListById(orderListId).ConfigureAwait(false);
+            // Read with its orders (GetOrdersListById leaves them out), so the recursive delete takes them too.
+            var dbOrdersList = (await ordersListRepository.GetAllOrdersLists().ConfigureAwait(false)).FirstOrDefault(o => o.Id == orderListId);
             await ordersListRepository.DeleteOrderListAsync(dbOrdersList);
         }
 

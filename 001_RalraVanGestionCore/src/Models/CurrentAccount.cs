@@ -1,11 +1,14 @@
 using System;
+using PropertyChanged;
 
 namespace RalraVan.Gestion.Core.Models
 {
     /// <summary>
     /// One movement of the account statement. BranchOfficeId, VoucherTypeId, Letter,
-    /// TransmitterCenter and VoucherNumber identify its voucher.
+    /// TransmitterCenter and VoucherNumber identify its voucher. Fody weaves in
+    /// INotifyPropertyChanged, so the rows shown follow the Balance the screens recompute.
     /// </summary>
+    [AddINotifyPropertyChangedInterface]
     public class CurrentAccount : BaseEntityModel
     {
         public int BranchOfficeId { get; set; }

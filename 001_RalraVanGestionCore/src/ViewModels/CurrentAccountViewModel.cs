@@ -614,6 +614,8 @@ namespace RalraVan.Gestion.Core.ViewModels
             VoucherTypesFilter = new List<string> { translatorHelper.GetString("VoucherGetAll"), translatorHelper.GetString("VoucherRecordbookYes"), translatorHelper.GetString("VoucherRecordbookNO") };
             // The setter already raises this when the list instance changes.
             RaisePropertyChanged(() => VoucherTypesFilter);
+            // The page opens under the default option, so the first ApplyFilter has a type selected.
+            VoucherTypeFilterSelected = VoucherTypesFilter[DefaultVoucherTypeFilterSelected];
         }
 
         /// <summary>

@@ -115,6 +115,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 translatorHelper.GetString("VoucherRecordbookNO")
             };
             RaisePropertyChanged(() => VoucherTypesFilter);
+            VoucherTypeFilterSelected = VoucherTypesFilter[DefaultVoucherTypeFilterSelected];
         }
 
         public override async Task Initialize()
@@ -143,8 +144,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 allCurrentAccounts.Add(currentAccount);
             }
 
-            // Runs the filter once at load; with no type selected and the date filter off, the
-            // list comes back empty.
+            // Runs the filter once at load, under the default type selected in Prepare.
             await ApplyFilter();
 
             userDialogs.HideLoading();

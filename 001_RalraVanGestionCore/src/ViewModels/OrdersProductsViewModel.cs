@@ -143,11 +143,12 @@ namespace RalraVan.Gestion.Core.ViewModels
             //We add the products to the list
             for (var i = 0; i < products.Count; i++)
             {
-                // Each product gets two separate item instances. ClearProductsFilter later
-                // rebuilds OrderProducts from allOrderProducts, so that list is the unfiltered
-                // source.
-                OrderProducts.Add(new OrderProductItemViewModel(products[i], translatorHelper));
-                allOrderProducts.Add(new OrderProductItemViewModel(products[i], translatorHelper));
+                // Both lists hold the same item instance. ClearProductsFilter later rebuilds
+                // OrderProducts from allOrderProducts, so that list is the unfiltered source, and
+                // the quantities set on the shown rows stay after filtering.
+                var orderProduct = new OrderProductItemViewModel(products[i], translatorHelper);
+                OrderProducts.Add(orderProduct);
+                allOrderProducts.Add(orderProduct);
             }
 
             //We also add the work items

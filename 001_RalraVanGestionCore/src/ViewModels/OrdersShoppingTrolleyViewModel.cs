@@ -105,11 +105,11 @@ namespace RalraVan.Gestion.Core.ViewModels
         public override async void ViewAppearing()
         {
             // The list and total are rebuilt from storage each time the view appears, so edits
-            // made on other screens show up.
+            // made on other screens show up. They are cleared after the read, so the two calls that
+            // overlap (ViewCreated and the first appearing) do not both add the items.
+            var savedProducts = await productShopingItemsListRepository.GetItemAsync();
             ShoppingTrolleyOrders.Clear();
             TotalPrice = 0;
-
-            var savedProducts = await productShopingItemsListRepository.GetItemAsync();
 
             if (savedProducts != null && savedProducts.Products != null && savedProducts.Products.Any())
             {

@@ -72,6 +72,8 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
         public UnsafeSandboxedCommand ResetPasswordCommand => new UnsafeSandboxedCommand(ResetPassword);
 
         public UnsafeSandboxedCommand DeleteUserCommand => new UnsafeSandboxedCommand(DeleteUser);
+
+        public UnsafeSandboxedCommand SaveChangesCommand => new UnsafeSandboxedCommand(SaveChanges);
         #endregion
 
         private AccountUser _accountUser;
@@ -131,6 +133,18 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
             await Task.Delay(1000);
             userDialogs.HideLoading();
             await userDialogs.AlertAsync("Contraseña reestablecida.", Strings.ApplicationName, Strings.Ok);
+        }
+
+        /// <summary>
+        /// The entries edit AccountUser itself; as with the other actions here, nothing is sent.
+        /// </summary>
+        private async Task SaveChanges()
+        {
+            userDialogs.ShowLoading(Strings.PleaseWait);
+            await Task.Delay(1000);
+            userDialogs.HideLoading();
+            await userDialogs.AlertAsync("Cambios guardados.", Strings.ApplicationName, Strings.Ok);
+            await navigationService.Close(this);
         }
 
         /// <summary>

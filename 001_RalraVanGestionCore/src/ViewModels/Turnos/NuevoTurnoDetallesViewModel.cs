@@ -319,7 +319,6 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         /// </summary>
         private async void ActualizarHorariosRegresoDisponibles()
         {
-            HorariosRegresoDisponibles.Clear();
             // Any earlier return time is cleared, because it may not belong to the newly chosen
             // day.
             Turno.FechaHoraHasta = null;
@@ -329,6 +328,8 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             userDialogs.ShowLoading(Strings.PleaseWait);
 
             await Task.Delay(200);
+            // Cleared after the wait: Prepare and Initialize both start this, and each fills the list once.
+            HorariosRegresoDisponibles.Clear();
 
             // On the departure day, return times start two hours after departure. For example,
             // 9:00 gives a first option of 11:00. On a later day they start at 08:00.
