@@ -31,7 +31,7 @@ namespace RalraVan.Gestion.App
         }
 
         /// <summary>Starts the app against the API at apiUrl, as the phone does when the app is opened.</summary>
-        public static async Task<Setup> StartAsync(string apiUrl)
+        public static async Task StartAsync(string apiUrl)
         {
             Constants.BASE_URL = Constants.TURNOS_BASE_URL = apiUrl;
             // The app's documents folder, where Core keeps its SQLite file, is on the device.
@@ -41,7 +41,6 @@ namespace RalraVan.Gestion.App
             var setup = new Setup();
             setup.Initialize();
             await setup.Start();
-            return setup;
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Acr.UserDialogs
             return new Closer();
         }
 
-        public IDisposable Toast(string title, TimeSpan? dismissTimer = null) => Toast(new ToastConfig(title).SetDuration(dismissTimer));
+        public IDisposable Toast(string title, TimeSpan? dismissTimer = null) => Toast(new ToastConfig(title));
     }
 
     public class AlertConfig
@@ -136,11 +136,10 @@ namespace Acr.UserDialogs
         }
 
         public string Message { get; }
-        public TimeSpan? Duration { get; set; }
-        public ToastAction Action { get; set; }
 
-        public ToastConfig SetDuration(TimeSpan? duration) { Duration = duration; return this; }
-        public ToastConfig SetAction(ToastAction action) { Action = action; return this; }
+        // How long it shows and its action button are the phone's part: only the message is recorded.
+        public ToastConfig SetDuration(TimeSpan? duration) => this;
+        public ToastConfig SetAction(ToastAction action) => this;
     }
 
     public class ToastAction

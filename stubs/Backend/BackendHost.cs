@@ -152,7 +152,6 @@ namespace RalraVan.Gestion.Backend
                     }
                     var file = new StoredFile { FileName = $"{voucher.VoucherTypeId}_{voucher.Letter}_{voucher.TransmitterCenter:0000}-{voucher.VoucherNumber:00000000}.pdf", ContentType = "application/pdf" };
                     file.Content = VoucherPdf.Draw(voucher, user);
-                    file.Length = file.Content.Length;
                     var key = Guid.NewGuid().ToString("N");
                     s.Pdfs[key] = file;
                     var url = $"{c.Request.Scheme}://{c.Request.Host}{Base}/archivos/{key}/{file.FileName}";
@@ -189,8 +188,6 @@ namespace RalraVan.Gestion.Backend
                     return Results.Ok();
                 }
             });
-            // Not called by the app: shows the orders received for the client.
-            api.MapGet("/pedido", (HttpContext c) => { lock (s) return Results.Json(s.Client(Me(c)).Orders.ToList()); });
 
             api.MapGet("/security/accountUsers", (HttpContext c) => { lock (s) return Results.Json(s.Client(Me(c)).AccountUsers.ToList()); });
 
@@ -222,7 +219,6 @@ namespace RalraVan.Gestion.Backend
                         Id = all.Select(n => n.Id).DefaultIfEmpty().Max() + 1,
                         IdTipoNovedad = "TICKETS",
                         Letra = letter,
-                        CentroEmisor = s.CentroEmisorTickets,
                         IdNovedad = (all.Where(n => n.Letra == letter).Select(n => long.TryParse(n.IdNovedad, out var v) ? v : 0).DefaultIfEmpty().Max() + 1).ToString(),
                         FechaNovedad = DateTime.Now,
                         Descripcion = r.Description,
@@ -248,7 +244,7 @@ namespace RalraVan.Gestion.Backend
                 {
                     return Bad("No se recibió ningún archivo.");
                 }
-                var file = new StoredFile { FileName = Path.GetFileName(part.FileName), ContentType = part.ContentType, Length = part.Length };
+                var file = new StoredFile { FileName = Path.GetFileName(part.FileName), ContentType = part.ContentType };
                 using (var stream = new MemoryStream())
                 {
                     await part.CopyToAsync(stream);

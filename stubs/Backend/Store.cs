@@ -34,7 +34,6 @@ namespace RalraVan.Gestion.Backend
         public string ShortName { get; set; }
         public float SellPrice { get; set; }
         public float Stock { get; set; }
-        public float Amount { get; set; }
         public int Packaging { get; set; }
         public int WorkItemId { get; set; }
         public int CompanyId { get; set; }
@@ -97,7 +96,6 @@ namespace RalraVan.Gestion.Backend
         public int Id { get; set; }
         public string IdTipoNovedad { get; set; }
         public string Letra { get; set; }
-        public int CentroEmisor { get; set; }
         public string IdNovedad { get; set; }
         public DateTime FechaNovedad { get; set; }
         public string Descripcion { get; set; }
@@ -107,7 +105,6 @@ namespace RalraVan.Gestion.Backend
         public string NombreEstadoNovedad { get; set; }
         public string Comentarios { get; set; }
         public string Interlocutor { get; set; }
-        public string LetraNumero => $"{Letra} {IdNovedad}";
         // Server-side only: when the novelty was finished (null while open); /novedades leaves out those finished too long ago.
         public DateTime? FechaFinalizacion { get; set; }
     }
@@ -132,7 +129,7 @@ namespace RalraVan.Gestion.Backend
         public string NoveltyId { get; set; }
     }
 
-    public class StoredFile { public string FileName { get; set; } public string ContentType { get; set; } public long Length { get; set; } [JsonIgnore] public byte[] Content { get; set; } }
+    public class StoredFile { public string FileName { get; set; } public string ContentType { get; set; } [JsonIgnore] public byte[] Content { get; set; } }
 
     public class AccountUser
     {
@@ -216,7 +213,6 @@ namespace RalraVan.Gestion.Backend
         public List<WorkItem> WorkItems { get; set; } = new List<WorkItem>();
         public List<SupportNoveltyCategory> NoveltyCategories { get; set; } = new List<SupportNoveltyCategory>();
         public List<SupportNoveltyState> NoveltyStates { get; set; } = new List<SupportNoveltyState>();
-        public int CentroEmisorTickets { get; set; }
         public List<Destino> Destinos { get; set; } = new List<Destino>();
         public List<Calendario> Calendarios { get; set; } = new List<Calendario>();
         public TimeSpan DuracionReservaTemporal { get; set; }

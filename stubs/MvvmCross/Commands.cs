@@ -22,8 +22,6 @@ namespace MvvmCross.Commands
     {
         public event EventHandler CanExecuteChanged;
 
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-
         /// <summary>ICommand's Execute for a subclass that only writes Execute(T) (IMvxCommand&lt;T&gt;) or Execute() (IMvxCommand).</summary>
         public void Execute(object parameter)
         {

@@ -13,7 +13,6 @@ using MvvmCross.Forms.Presenters;
 using MvvmCross.IoC;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;
-using MvvmCross.Plugin.Json;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using Xamarin.Forms;
@@ -26,91 +25,32 @@ namespace MvvmCross.Forms.Views
         IMvxViewModel ViewModel { get; set; }
     }
 
+    // The presenter sets the view model and calls its ViewAppearing/ViewDisappearing from the page's Appearing/Disappearing.
     public class MvxContentPage<TViewModel> : ContentPage, IMvxPage, IMvxBindingContextOwner where TViewModel : class, IMvxViewModel
     {
-        public TViewModel ViewModel
-        {
-            get => BindingContext as TViewModel;
-            set
-            {
-                BindingContext = value;
-                OnViewModelSet();
-            }
-        }
+        public TViewModel ViewModel => BindingContext as TViewModel;
 
-        IMvxViewModel IMvxPage.ViewModel { get => ViewModel; set => ViewModel = (TViewModel)value; }
+        IMvxViewModel IMvxPage.ViewModel { get => ViewModel; set { BindingContext = value; OnViewModelSet(); } }
 
         protected virtual void OnViewModelSet() { }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            ViewModel?.ViewAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-            ViewModel?.ViewDisappearing();
-        }
     }
 
     public class MvxMasterDetailPage<TViewModel> : MasterDetailPage, IMvxPage, IMvxBindingContextOwner where TViewModel : class, IMvxViewModel
     {
-        public TViewModel ViewModel
-        {
-            get => BindingContext as TViewModel;
-            set
-            {
-                BindingContext = value;
-                OnViewModelSet();
-            }
-        }
+        public TViewModel ViewModel => BindingContext as TViewModel;
 
-        IMvxViewModel IMvxPage.ViewModel { get => ViewModel; set => ViewModel = (TViewModel)value; }
+        IMvxViewModel IMvxPage.ViewModel { get => ViewModel; set { BindingContext = value; OnViewModelSet(); } }
 
         protected virtual void OnViewModelSet() { }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            ViewModel?.ViewAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-            ViewModel?.ViewDisappearing();
-        }
     }
 
     public class MvxTabbedPage<TViewModel> : TabbedPage, IMvxPage, IMvxBindingContextOwner where TViewModel : class, IMvxViewModel
     {
-        public TViewModel ViewModel
-        {
-            get => BindingContext as TViewModel;
-            set
-            {
-                BindingContext = value;
-                OnViewModelSet();
-            }
-        }
+        public TViewModel ViewModel => BindingContext as TViewModel;
 
-        IMvxViewModel IMvxPage.ViewModel { get => ViewModel; set => ViewModel = (TViewModel)value; }
+        IMvxViewModel IMvxPage.ViewModel { get => ViewModel; set { BindingContext = value; OnViewModelSet(); } }
 
         protected virtual void OnViewModelSet() { }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            ViewModel?.ViewAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-            ViewModel?.ViewDisappearing();
-        }
     }
 }
 
@@ -126,8 +66,6 @@ namespace MvvmCross.Forms.Core
     {
         IMvxIoCProvider ioc;
 
-        public TFormsApplication FormsApplication { get; private set; }
-
         /// <summary>A fresh container with the framework's services, the app's registrations, then the Forms application.</summary>
         public virtual void Initialize()
         {
@@ -135,25 +73,18 @@ namespace MvvmCross.Forms.Core
             var loader = new MvxViewModelLoader();
             var presenter = new MvxFormsPagePresenter(typeof(TFormsApplication).Assembly);
             ioc.RegisterSingleton<IMvxViewModelLoader>(loader);
-            ioc.RegisterSingleton(presenter);
             ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(loader, presenter));
             ioc.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             ioc.RegisterSingleton<IMvxLogProvider>(new MvxLogProvider());
-            ioc.RegisterSingleton<IMvxJsonConverter>(new MvxJsonConverter());
             InitializeFirstChance(ioc);
             var app = new TApplication();
             ioc.RegisterSingleton<IMvxApplication>(app);
             app.Initialize();
-            InitializeLastChance(ioc);
-            if (MvxMainThread.IsMainThread)
-                FormsApplication = new TFormsApplication();
-            else
-                FormsApplication = MvxMainThread.Post(() => Task.FromResult(new TFormsApplication())).GetAwaiter().GetResult();
+            // The new application becomes Application.Current.
+            MvxMainThread.Run(() => new TFormsApplication()).GetAwaiter().GetResult();
         }
 
         protected virtual void InitializeFirstChance(IMvxIoCProvider iocProvider) { }
-
-        protected virtual void InitializeLastChance(IMvxIoCProvider iocProvider) { }
 
         public virtual Task Start(object hint = null) => ioc.Resolve<IMvxAppStart>().StartAsync(hint);
     }

@@ -20,7 +20,6 @@ namespace MvvmCross.IoC
         T Resolve<T>() where T : class;
         object Resolve(Type type);
         bool TryResolve<T>(out T resolved) where T : class;
-        bool CanResolve(Type type);
         void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom;
         void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class;
         void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;
@@ -58,7 +57,7 @@ namespace MvvmCross.IoC
                 Register(type, once);
         }
 
-        public bool CanResolve(Type type)
+        bool CanResolve(Type type)
         {
             lock (resolvers)
                 return resolvers.ContainsKey(type);
@@ -115,25 +114,19 @@ namespace MvvmCross.IoC
         }
     }
 
-    public class ServiceTypeAndImplementationTypePair
-    {
-        public List<Type> ServiceTypes { get; set; }
-        public Type ImplementationType { get; set; }
-    }
-
     public static class MvxTypeExtensions
     {
         public static IEnumerable<Type> EndingWith(this IEnumerable<Type> types, string endingWith)
             => types.Where(t => t.Name.EndsWith(endingWith, StringComparison.Ordinal));
 
-        public static IEnumerable<ServiceTypeAndImplementationTypePair> AsInterfaces(this IEnumerable<Type> types)
-            => types.Select(t => new ServiceTypeAndImplementationTypePair { ServiceTypes = t.GetInterfaces().ToList(), ImplementationType = t });
+        public static IEnumerable<(Type[] Services, Type Implementation)> AsInterfaces(this IEnumerable<Type> types)
+            => types.Select(t => (t.GetInterfaces(), t));
 
         /// <summary>One lazily built instance per type, shared by all its interfaces.</summary>
-        public static void RegisterAsLazySingleton(this IEnumerable<ServiceTypeAndImplementationTypePair> pairs)
+        public static void RegisterAsLazySingleton(this IEnumerable<(Type[] Services, Type Implementation)> pairs)
         {
             foreach (var pair in pairs)
-                ((MvxIoCContainer)Mvx.IoCProvider).RegisterLazy(pair.ServiceTypes, pair.ImplementationType);
+                ((MvxIoCContainer)Mvx.IoCProvider).RegisterLazy(pair.Services, pair.Implementation);
         }
     }
 }

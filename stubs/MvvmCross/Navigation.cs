@@ -155,8 +155,7 @@ namespace MvvmCross.Forms.Presenters
         Type ViewTypeFor(Type viewModelType)
         {
             var name = viewModelType.Name.Substring(0, viewModelType.Name.Length - "Model".Length);
-            var candidates = viewAssembly.GetTypes().Where(t => t.Name == name && typeof(Page).IsAssignableFrom(t) && !t.IsAbstract).ToList();
-            return candidates.FirstOrDefault(t => t.GetProperty("ViewModel")?.PropertyType == viewModelType) ?? candidates.FirstOrDefault()
+            return viewAssembly.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Page).IsAssignableFrom(t) && !t.IsAbstract)
                 ?? throw new InvalidOperationException("MvxFormsPagePresenter: no page " + name + " for " + viewModelType.FullName);
         }
 
@@ -214,6 +213,8 @@ namespace MvvmCross.Forms.Presenters
             var page = (Page)Activator.CreateInstance(ViewTypeFor(viewModel.GetType()));
             page.SetValue(OrderProperty, order);
             ((IMvxPage)page).ViewModel = viewModel;
+            page.Appearing += (s, e) => viewModel.ViewAppearing();
+            page.Disappearing += (s, e) => viewModel.ViewDisappearing();
             viewModel.ViewCreated();
             var attribute = page.GetType().GetCustomAttribute<MvxPagePresentationAttribute>(true) ?? new MvxContentPagePresentationAttribute();
             var masterDetail = pendingRoot ?? ShownChain().OfType<MasterDetailPage>().LastOrDefault();

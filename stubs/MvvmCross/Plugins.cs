@@ -9,8 +9,7 @@ namespace MvvmCross.Plugin.Messenger
 {
     public abstract class MvxMessage
     {
-        protected MvxMessage(object sender) => Sender = sender;
-        public object Sender { get; }
+        protected MvxMessage(object sender) { }
     }
 
     /// <summary>Keeps its subscription alive: the messenger only holds it weakly.</summary>

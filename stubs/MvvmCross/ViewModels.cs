@@ -75,14 +75,9 @@ namespace MvvmCross.ViewModels
             return true;
         }
 
+        /// <summary>Exceptions of the action are written out, not thrown: the tree only calls it masking them.</summary>
         protected void InvokeOnMainThread(Action action, bool maskExceptions = true)
-        {
-            Action run = maskExceptions ? () => { try { action(); } catch (Exception ex) { Console.Error.WriteLine("MvxNotifyPropertyChanged: " + ex); } } : action;
-            if (MvxMainThread.IsMainThread)
-                run();
-            else
-                Device.BeginInvokeOnMainThread(run);
-        }
+            => MvxMainThread.Run(() => { try { action(); } catch (Exception ex) { Console.Error.WriteLine("MvxNotifyPropertyChanged: " + ex); } });
     }
 
     public interface IMvxViewModel
@@ -150,17 +145,16 @@ namespace MvvmCross.ViewModels
             return new MvxNotifyTask(started, onException);
         }
 
+        // Nothing in the tree reads a result, so defaultResult is not kept.
         public static MvxNotifyTask<TResult> Create<TResult>(Task<TResult> task, TResult defaultResult = default)
-            => new MvxNotifyTask<TResult>(task, defaultResult);
+            => new MvxNotifyTask<TResult>(task);
     }
 
     public class MvxNotifyTask<TResult> : MvxNotifyTask
     {
-        readonly TResult defaultResult;
-
-        internal MvxNotifyTask(Task<TResult> task, TResult defaultResult) : base(task, null) => this.defaultResult = defaultResult;
-
-        public TResult Result => Task.Status == TaskStatus.RanToCompletion ? ((Task<TResult>)Task).Result : defaultResult;
+        internal MvxNotifyTask(Task<TResult> task) : base(task, null)
+        {
+        }
     }
 
     public interface IMvxInteraction

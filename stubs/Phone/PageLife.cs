@@ -22,7 +22,6 @@ namespace PhoneStandIn
             {
                 case NavigationPage navigation: Collect(navigation.CurrentPage, into); break;
                 case MasterDetailPage masterDetail: Collect(masterDetail.Master, into); Collect(masterDetail.Detail, into); break;
-                case FlyoutPage flyout: Collect(flyout.Flyout, into); Collect(flyout.Detail, into); break;
                 case MultiPage<Page> multi: Collect(multi.CurrentPage, into); break;
             }
         }

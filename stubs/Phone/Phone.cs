@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -21,13 +20,11 @@ namespace PhoneStandIn
     public static partial class Phone
     {
         static MainLoop loop;
-
-        /// <summary>Exceptions nothing caught on the main thread (a phone would close the app).</summary>
-        public static readonly List<Exception> Errors = new List<Exception>();
+        static readonly object gate = new object();
 
         public static void Init()
         {
-            lock (Errors)
+            lock (gate)
             {
                 if (loop != null)
                     return;
@@ -61,7 +58,7 @@ namespace PhoneStandIn
         }
 
         /// <summary>Waits until a page is shown and, for a while, nothing runs on the main thread, no request is out and no loading dialog is up.</summary>
-        public static async Task WaitSettled(double seconds = 30, int quietMs = 300)
+        public static async Task WaitSettled()
         {
             var quietSince = DateTime.UtcNow;
             await WaitUntil(() =>
@@ -69,16 +66,12 @@ namespace PhoneStandIn
                 bool busy = loop.Pending > 1 || Network.InFlight > 0 || ShownPages().Count == 0 || Acr.UserDialogs.UserDialogs.Instance.IsLoading;
                 if (busy)
                     quietSince = DateTime.UtcNow;
-                return (DateTime.UtcNow - quietSince).TotalMilliseconds >= quietMs;
-            }, seconds);
+                return (DateTime.UtcNow - quietSince).TotalMilliseconds >= 300;
+            }, 30);
         }
 
-        static void Report(Exception ex)
-        {
-            lock (Errors)
-                Errors.Add(ex);
-            Console.Error.WriteLine("Phone: unhandled on the main thread: " + ex);
-        }
+        // A phone would close the app.
+        static void Report(Exception ex) => Console.Error.WriteLine("Phone: unhandled on the main thread: " + ex);
 
         /// <summary>The main thread: one thread running posted work in order, its SynchronizationContext posting back to it.</summary>
         sealed class MainLoop : SynchronizationContext
@@ -169,7 +162,7 @@ namespace PhoneStandIn
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("The phone stand-in has no isolated storage.");
-            public void OpenUriAction(Uri uri) => OpenedUris.Add(uri);
+            public void OpenUriAction(Uri uri) { }
             public void QuitApplication() { }
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
 
@@ -190,9 +183,6 @@ namespace PhoneStandIn
 
         /// <summary>The notification shade: the notifications shown and not cancelled, by id.</summary>
         public static readonly Dictionary<int, (string Title, string Body)> Notifications = new Dictionary<int, (string Title, string Body)>();
-
-        /// <summary>Uris handed to Device.OpenUri.</summary>
-        public static readonly List<Uri> OpenedUris = new List<Uri>();
 
         sealed class PhoneTicker : Ticker
         {

@@ -1,11 +1,10 @@
 // Stands in for the phone's screen and the user's finger: prints the page shown as text (its title, labels,
-// entries, pickers, buttons, switches, the rows, header and footer of its lists, then the dialogs recorded since the last print
+// entries, pickers, buttons, checkboxes, the rows of its lists and a list view's header and footer, then the dialogs recorded since the last print
 // and the notifications shown), finds what is shown, taps and types. Like a list renderer, it creates the rows of a CollectionView from
 // its ItemTemplate. The members without a Task run on the main thread only.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -32,7 +31,6 @@ namespace PhoneStandIn
                     case null: break;
                     case NavigationPage navigation: Add(navigation.CurrentPage); break;
                     case MasterDetailPage masterDetail: Add(masterDetail.Detail); if (masterDetail.IsPresented) Add(masterDetail.Master); break;
-                    case FlyoutPage flyout: Add(flyout.Detail); if (flyout.IsPresented) Add(flyout.Flyout); break;
                     case MultiPage<Page> multi: Add(multi.CurrentPage); break;
                     default: pages.Add(page); break;
                 }
@@ -59,7 +57,7 @@ namespace PhoneStandIn
             switch (element)
             {
                 case ListView list:
-                    return Enumerable.Range(0, list.TemplatedItems.Count).Select(i => (Element)list.TemplatedItems[i]).Prepend(list.HeaderElement).Append(list.FooterElement).Where(e => e != null).ToList();
+                    return new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null).ToList();
                 case ItemsView items:
                     return Rows(items);
                 case Picker _:
@@ -88,7 +86,7 @@ namespace PhoneStandIn
                     {
                         var template = view.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, view) : view.ItemTemplate;
                         var content = template?.CreateContent();
-                        row = content as View ?? (content as ViewCell)?.View ?? new Label { Text = item?.ToString() };
+                        row = content as View ?? new Label { Text = item?.ToString() };
                         row.BindingContext = item;
                     }
                     if (row.Parent == null)
@@ -110,7 +108,6 @@ namespace PhoneStandIn
                 case Entry entry: return entry.Placeholder;
                 case Editor editor: return editor.Placeholder;
                 case Picker picker: return picker.Title;
-                case TextCell cell: return cell.Text;
                 default: return null;
             }
         }
@@ -125,9 +122,7 @@ namespace PhoneStandIn
                 case Picker picker: return $"[Picker {picker.Title}] " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + " (" + string.Join(" | ", picker.Items) + ")";
                 case DatePicker date: return $"[Date {date.Date.ToString(date.Format)}]";
                 case Button button: return $"[Button {button.Text}]";
-                case Switch toggle: return toggle.IsToggled ? "[Switch on]" : "[Switch off]";
                 case CheckBox check: return check.IsChecked ? "[x]" : "[ ]";
-                case TextCell cell: return (cell.Text + " " + cell.Detail).Trim();
                 default: return null;
             }
         }
@@ -139,10 +134,9 @@ namespace PhoneStandIn
             var line = Line(element);
             if (line != null)
                 text.AppendLine(line);
-            bool list = element is ItemsView || element is ListView;
             foreach (var child in Children(element))
             {
-                if (list && !(element is ListView lv && (child == lv.HeaderElement || child == lv.FooterElement)))
+                if (element is ItemsView)
                     text.Append("  * ").AppendLine(string.Join(" | ", Walk(child).Select(Line).Where(l => l != null)));
                 else
                     Print(child, text);
@@ -155,7 +149,7 @@ namespace PhoneStandIn
             var text = new StringBuilder();
             foreach (var page in ShownPages())
             {
-                bool drawer = page.Parent is MasterDetailPage md && md.Master == page || page.Parent is FlyoutPage fp && fp.Flyout == page;
+                bool drawer = page.Parent is MasterDetailPage md && md.Master == page;
                 text.AppendLine($"== {page.GetType().Name}{(drawer ? " (drawer)" : "")}: {page.Title}");
                 if (page.Parent is TabbedPage tabs)
                     text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(t => t == page ? $"<{t.Title}>" : t.Title)));
@@ -176,19 +170,19 @@ namespace PhoneStandIn
             return text.ToString();
         }
 
-        public static async Task Print(TextWriter writer = null) => (writer ?? Console.Out).Write(await OnMainThread(() => Screen()));
+        public static async Task Print() => Console.Out.Write(await OnMainThread(() => Screen()));
 
         /// <summary>Waits until a shown element of type T matches, and returns it.</summary>
-        public static async Task<T> Find<T>(Func<T, bool> match = null, double seconds = 20) where T : Element
+        public static async Task<T> Find<T>(Func<T, bool> match = null) where T : Element
         {
             T found = null;
-            await WaitUntil(() => (found = Elements().OfType<T>().FirstOrDefault(e => match == null || match(e))) != null, seconds);
+            await WaitUntil(() => (found = Elements().OfType<T>().FirstOrDefault(e => match == null || match(e))) != null);
             return found;
         }
 
-        public static Task<Element> FindText(string text, double seconds = 20) => Find<Element>(e => TextOf(e) == text, seconds);
+        public static Task<Element> FindText(string text) => Find<Element>(e => TextOf(e) == text);
 
-        /// <summary>What a finger on the element does: a button's click, a toggle, else the nearest tap gesture, list row or selectable row.</summary>
+        /// <summary>What a finger on the element does: a button's click, a checkbox's toggle, else the nearest tap gesture or selectable row.</summary>
         public static Task Tap(Element element) => OnMainThread(() =>
         {
             switch (element)
@@ -196,18 +190,12 @@ namespace PhoneStandIn
                 case Button button: button.SendClicked(); return;
                 case ImageButton image: image.SendClicked(); return;
                 case CheckBox check: check.IsChecked = !check.IsChecked; return;
-                case Switch toggle: toggle.IsToggled = !toggle.IsToggled; return;
             }
             for (var e = element; e != null; e = e.Parent)
             {
                 if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                 {
                     tap.SendTapped(view);
-                    return;
-                }
-                if (e is Cell cell && cell.Parent is ListView list)
-                {
-                    list.NotifyRowTapped(list.TemplatedItems.IndexOf(cell), cell);
                     return;
                 }
                 if (e.Parent is SelectableItemsView items && items.SelectionMode == SelectionMode.Single)

@@ -95,7 +95,7 @@ namespace Plugin.Media.Abstractions
         public int CompressionQuality { get; set; } = 100;
     }
 
-    public class MediaFile : IDisposable
+    public class MediaFile
     {
         public MediaFile(string path)
         {
@@ -105,7 +105,5 @@ namespace Plugin.Media.Abstractions
         public string Path { get; }
 
         public Stream GetStream() => File.OpenRead(Path);
-
-        public void Dispose() { }
     }
 }

@@ -1,5 +1,5 @@
-// Replaces the attributes of SQLiteNetExtensions (not served): relationship, foreign key and TextBlob markers
-// read by Extensions.cs. Relationship and blob properties derive from SQLite.IgnoreAttribute, so sqlite-net maps no column for them.
+// Replaces the attributes of SQLiteNetExtensions (not served): one-to-many, foreign key and TextBlob markers
+// read by Extensions.cs. One-to-many and blob properties derive from SQLite.IgnoreAttribute, so sqlite-net maps no column for them.
 using System;
 using SQLite;
 
@@ -8,35 +8,17 @@ namespace SQLiteNetExtensions.Attributes
     [Flags]
     public enum CascadeOperation
     {
-        None = 0,
         CascadeRead = 1,
         CascadeInsert = 2,
         CascadeDelete = 4,
         All = CascadeRead | CascadeInsert | CascadeDelete
     }
 
+    // The children are the rows of the item type whose [ForeignKey] property points at this type.
     [AttributeUsage(AttributeTargets.Property)]
-    public abstract class RelationshipAttribute : IgnoreAttribute
+    public class OneToManyAttribute : IgnoreAttribute
     {
-        protected RelationshipAttribute(string foreignKey)
-        {
-            ForeignKey = foreignKey;
-        }
-
-        // Name of the foreign key property (in the child for OneToMany, in this type for ManyToOne); null => found by [ForeignKey(type)].
-        public string ForeignKey { get; }
-
         public CascadeOperation CascadeOperations { get; set; }
-    }
-
-    public class OneToManyAttribute : RelationshipAttribute
-    {
-        public OneToManyAttribute(string foreignKey = null) : base(foreignKey) { }
-    }
-
-    public class ManyToOneAttribute : RelationshipAttribute
-    {
-        public ManyToOneAttribute(string foreignKey = null) : base(foreignKey) { }
     }
 
     [AttributeUsage(AttributeTargets.Property)]

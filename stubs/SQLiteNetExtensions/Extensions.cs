@@ -1,5 +1,5 @@
 // Replaces SQLiteNetExtensions and SQLiteNetExtensionsAsync (not served): the *WithChildren reads and writes over sqlite-net,
-// in the forms Core/Repositories call. [OneToMany]/[ManyToOne] children are found and linked through their foreign keys,
+// in the forms Core/Repositories call. [OneToMany] children are found and linked through their foreign keys,
 // [TextBlob] properties are kept as Newtonsoft JSON in their text column, deletes cascade when asked. Values go as parameters.
 using System;
 using System.Collections;
@@ -46,39 +46,32 @@ namespace SQLiteNetExtensions.Extensions
         {
             var e = conn.Find<T>(pk);
             if (e != null)
-                Relations.Read(conn, e, recursive, new Dictionary<(Type, object), object>());
+                Relations.Read(conn, e, recursive);
             return e;
         }
 
         internal static void GetChildren<T>(this SQLiteConnection conn, T element, bool recursive = false)
-            => Relations.Read(conn, element, recursive, new Dictionary<(Type, object), object>());
+            => Relations.Read(conn, element, recursive);
     }
 
     static class Relations
     {
         public static HashSet<object> NewSet() => new HashSet<object>(ReferenceEqualityComparer.Instance);
 
-        static IEnumerable<(PropertyInfo P, RelationshipAttribute A)> Rels(Type t)
-            => t.GetProperties().Select(p => (p, p.GetCustomAttribute<RelationshipAttribute>())).Where(r => r.Item2 != null);
+        static IEnumerable<(PropertyInfo P, OneToManyAttribute A)> Rels(Type t)
+            => t.GetProperties().Select(p => (p, p.GetCustomAttribute<OneToManyAttribute>())).Where(r => r.Item2 != null);
 
-        static bool Has(RelationshipAttribute a, CascadeOperation op) => (a.CascadeOperations & op) == op;
+        static bool Has(OneToManyAttribute a, CascadeOperation op) => (a.CascadeOperations & op) == op;
 
         static object Pk(SQLiteConnection c, object e) => c.GetMapping(e.GetType()).PK.GetValue(e);
 
-        static Type ItemType(PropertyInfo p) => p.PropertyType.IsArray ? p.PropertyType.GetElementType() : p.PropertyType.GetGenericArguments()[0];
+        static Type ItemType(PropertyInfo p) => p.PropertyType.GetGenericArguments()[0];
 
-        // The foreign key property: in the child type for OneToMany, in the owner type for ManyToOne.
-        static PropertyInfo Fk(Type owner, PropertyInfo p, RelationshipAttribute a)
-        {
-            var many = a is OneToManyAttribute;
-            var holder = many ? ItemType(p) : owner;
-            var target = many ? owner : p.PropertyType;
-            return a.ForeignKey != null ? holder.GetProperty(a.ForeignKey)
-                : holder.GetProperties().First(f => f.GetCustomAttribute<ForeignKeyAttribute>()?.ForeignType.IsAssignableFrom(target) == true);
-        }
+        // The child type's foreign key property to the owner type.
+        static PropertyInfo Fk(Type owner, PropertyInfo p)
+            => ItemType(p).GetProperties().First(f => f.GetCustomAttribute<ForeignKeyAttribute>()?.ForeignType.IsAssignableFrom(owner) == true);
 
-        static void SetKey(PropertyInfo fk, object e, object v)
-            => fk.SetValue(e, v == null ? null : Convert.ChangeType(v, Nullable.GetUnderlyingType(fk.PropertyType) ?? fk.PropertyType));
+        static void SetKey(PropertyInfo fk, object e, object v) => fk.SetValue(e, Convert.ChangeType(v, fk.PropertyType));
 
         static IEnumerable<object> Items(object list) => (list as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
 
@@ -100,58 +93,24 @@ namespace SQLiteNetExtensions.Extensions
             }
         }
 
-        public static void Read(SQLiteConnection c, object e, bool recursive, Dictionary<(Type, object), object> seen, bool relations = true)
+        // Loads the children of each one-to-many; with recursive, their own children too where the relation cascades reads.
+        public static void Read(SQLiteConnection c, object e, bool recursive, bool relations = true)
         {
-            var t = e.GetType();
-            seen[(t, Pk(c, e))] = e;
             Blobs(e, false);
             if (!relations)
                 return;
+            var t = e.GetType();
             foreach (var (p, a) in Rels(t))
             {
-                var deep = recursive && Has(a, CascadeOperation.CascadeRead);
-                var fk = Fk(t, p, a);
-                if (a is OneToManyAttribute)
+                var m = c.GetMapping(ItemType(p));
+                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(m.MappedType));
+                foreach (var k in c.Query(m, $"SELECT * FROM \"{m.TableName}\" WHERE \"{m.FindColumnWithPropertyName(Fk(t, p).Name).Name}\" = ?", Pk(c, e)))
                 {
-                    var it = ItemType(p);
-                    var m = c.GetMapping(it);
-                    var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(it));
-                    foreach (var k in c.Query(m, $"SELECT * FROM \"{m.TableName}\" WHERE \"{m.FindColumnWithPropertyName(fk.Name).Name}\" = ?", Pk(c, e)))
-                        list.Add(Known(c, k, recursive, deep, seen));
-                    if (p.PropertyType.IsArray)
-                    {
-                        var arr = Array.CreateInstance(it, list.Count);
-                        list.CopyTo(arr, 0);
-                        p.SetValue(e, arr);
-                    }
-                    else
-                        p.SetValue(e, list);
+                    Read(c, k, recursive, recursive && Has(a, CascadeOperation.CascadeRead));
+                    list.Add(k);
                 }
-                else
-                {
-                    var key = fk.GetValue(e);
-                    var m = c.GetMapping(p.PropertyType);
-                    p.SetValue(e, key == null ? null : Known(c, seen.TryGetValue((m.MappedType, key), out var o) ? o : c.Find(key, m), recursive, deep, seen));
-                }
+                p.SetValue(e, list);
             }
-        }
-
-        // An entity already loaded in this read is reused, so cycles end.
-        static object Known(SQLiteConnection c, object k, bool recursive, bool deep, Dictionary<(Type, object), object> seen)
-        {
-            if (k == null)
-                return null;
-            if (seen.TryGetValue((k.GetType(), Pk(c, k)), out var o))
-                return o;
-            Read(c, k, recursive, seen, deep);
-            return k;
-        }
-
-        static void ManyToOneKeys(SQLiteConnection c, object e)
-        {
-            foreach (var (p, a) in Rels(e.GetType()).Where(r => r.A is ManyToOneAttribute))
-                if (p.GetValue(e) is object target)
-                    SetKey(Fk(e.GetType(), p, a), e, Pk(c, target));
         }
 
         // Points the stored children listed in each OneToMany at e, and unlinks stored children no longer listed.
@@ -159,11 +118,11 @@ namespace SQLiteNetExtensions.Extensions
         {
             var t = e.GetType();
             var pk = Pk(c, e);
-            foreach (var (p, a) in Rels(t).Where(r => r.A is OneToManyAttribute))
+            foreach (var (p, a) in Rels(t))
             {
                 if (p.GetValue(e) is not IEnumerable kids)
                     continue;
-                var fk = Fk(t, p, a);
+                var fk = Fk(t, p);
                 var m = c.GetMapping(ItemType(p));
                 var col = m.FindColumnWithPropertyName(fk.Name).Name;
                 var ids = new List<object>();
@@ -184,17 +143,14 @@ namespace SQLiteNetExtensions.Extensions
             if (e == null || !done.Add(e))
                 return;
             var t = e.GetType();
-            foreach (var (p, a) in Rels(t).Where(r => r.A is ManyToOneAttribute && recursive && Has(r.A, CascadeOperation.CascadeInsert)))
-                Insert(c, p.GetValue(e), replace, true, done);
             Blobs(e, true);
-            ManyToOneKeys(c, e);
             if (replace)
                 c.InsertOrReplace(e);
             else
                 c.Insert(e);
-            foreach (var (p, a) in Rels(t).Where(r => r.A is OneToManyAttribute && recursive && Has(r.A, CascadeOperation.CascadeInsert)))
+            foreach (var (p, a) in Rels(t).Where(r => recursive && Has(r.A, CascadeOperation.CascadeInsert)))
             {
-                var fk = Fk(t, p, a);
+                var fk = Fk(t, p);
                 foreach (var k in Items(p.GetValue(e)))
                 {
                     SetKey(fk, k, Pk(c, e));
@@ -207,7 +163,6 @@ namespace SQLiteNetExtensions.Extensions
         public static void Update(SQLiteConnection c, object e)
         {
             Blobs(e, true);
-            ManyToOneKeys(c, e);
             c.Update(e);
             Links(c, e);
         }
@@ -218,7 +173,7 @@ namespace SQLiteNetExtensions.Extensions
                 return;
             if (recursive)
                 foreach (var (p, a) in Rels(e.GetType()).Where(r => Has(r.A, CascadeOperation.CascadeDelete)))
-                    foreach (var k in a is OneToManyAttribute ? Items(p.GetValue(e)) : new[] { p.GetValue(e) })
+                    foreach (var k in Items(p.GetValue(e)))
                         Delete(c, k, true, done);
             c.Delete(e);
         }

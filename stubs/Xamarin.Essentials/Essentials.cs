@@ -14,7 +14,7 @@ namespace Xamarin.Essentials
         public static string VersionString => DeviceStandIn.AppVersion;
     }
 
-    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
+    public readonly struct DevicePlatform
     {
         readonly string name;
 
@@ -27,9 +27,7 @@ namespace Xamarin.Essentials
 
         public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
 
-        public bool Equals(DevicePlatform other) => name == other.name;
-
-        public override bool Equals(object obj) => obj is DevicePlatform p && Equals(p);
+        public override bool Equals(object obj) => obj is DevicePlatform p && p.name == name;
 
         public override int GetHashCode() => name?.GetHashCode() ?? 0;
 
@@ -47,26 +45,17 @@ namespace Xamarin.Essentials
 
     public enum PermissionStatus
     {
-        Unknown = 0,
-        Denied = 1,
-        Disabled = 2,
-        Granted = 3,
-        Restricted = 4
+        Granted = 3
     }
 
     // The device grants every permission the app asks for.
     public static class Permissions
     {
-        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() => new TPermission().CheckStatusAsync();
+        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
 
-        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() => new TPermission().RequestAsync();
+        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() => Task.FromResult(PermissionStatus.Granted);
 
-        public abstract class BasePermission
-        {
-            public virtual Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(PermissionStatus.Granted);
-
-            public virtual Task<PermissionStatus> RequestAsync() => Task.FromResult(PermissionStatus.Granted);
-        }
+        public abstract class BasePermission { }
 
         public class Camera : BasePermission { }
 
@@ -155,10 +144,7 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
-        Unknown = 0,
         None = 1,
-        Local = 2,
-        ConstrainedInternet = 3,
         Internet = 4
     }
 
@@ -203,8 +189,7 @@ namespace Xamarin.Essentials
 
     public enum BrowserLaunchMode
     {
-        SystemPreferred = 0,
-        External = 1
+        SystemPreferred = 0
     }
 
     public static class Browser
@@ -219,10 +204,5 @@ namespace Xamarin.Essentials
 
     public class FeatureNotSupportedException : NotSupportedException
     {
-        public FeatureNotSupportedException() { }
-
-        public FeatureNotSupportedException(string message) : base(message) { }
-
-        public FeatureNotSupportedException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

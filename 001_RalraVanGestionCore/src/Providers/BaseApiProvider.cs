@@ -46,21 +46,11 @@ namespace RalraVan.Gestion.Core.Providers
             }
         }
 
-        protected async Task ExecuteRequest(Func<Task> action)
+        protected Task ExecuteRequest(Func<Task> action) => ExecuteRequest(async () =>
         {
-            try
-            {
-                await action().ConfigureAwait(false);
-            }
-            catch (ApiException ex)
-            {
-                await apiExceptionManager.HandleHttpStatusCodeAsync(ex).ConfigureAwait(false);
-            }
-            catch (Exception ex) when (IsUnreachable(ex))
-            {
-                throw new NoInternetException(ex.Message, ex);
-            }
-        }
+            await action().ConfigureAwait(false);
+            return true;
+        });
 
         /// <summary>
         /// Refit wraps what HttpClient throws before an answer (refused connection, timeout) in

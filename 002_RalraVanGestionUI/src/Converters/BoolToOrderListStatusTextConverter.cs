@@ -10,9 +10,21 @@ namespace RalraVan.Gestion.UI.Converters
     /// </summary>
     public class BoolToOrderListStatusTextConverter : IValueConverter
     {
+        readonly string trueKey, falseKey;
+
+        public BoolToOrderListStatusTextConverter() : this("Sent", "NotSent")
+        {
+        }
+
+        protected BoolToOrderListStatusTextConverter(string trueKey, string falseKey)
+        {
+            this.trueKey = trueKey;
+            this.falseKey = falseKey;
+        }
+
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return new TranslatorHelper().GetString(value is bool sent && sent ? "Sent" : "NotSent");
+            return new TranslatorHelper().GetString(value is bool flag && flag ? trueKey : falseKey);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
