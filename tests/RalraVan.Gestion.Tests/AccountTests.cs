@@ -35,16 +35,14 @@ namespace RalraVan.Gestion.Tests
         static async Task Open<TView>(AppSession session, string homeItem) where TView : Page
         {
             await AppSession.Shown<HomeView>();
-            await Phone.Tap(await Phone.FindText(homeItem));
-            await AppSession.Shown<TView>();
+            await AppSession.Open<TView>(homeItem);
         }
 
         /// <summary>The rows of the list shown, as the screen prints them.</summary>
         static async Task<string[]> Rows()
         {
             await Phone.WaitSettled();
-            string screen = await Phone.OnMainThread(() => Phone.Screen(false));
-            return screen.Split('\n').Where(l => l.StartsWith("  * ")).Select(l => l.Substring(4).TrimEnd()).ToArray();
+            return await AppSession.Rows();
         }
 
         static async Task TapIcon(string icon)

@@ -5,6 +5,9 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
 using PhoneStandIn;
 using RalraVan.Gestion.App;
 using RalraVan.Gestion.Backend;
@@ -62,6 +65,30 @@ namespace RalraVan.Gestion.Tests
             await Phone.WaitSettled();
             return await Phone.OnMainThread(() => Phone.ShownPages().OfType<T>().First());
         }
+
+        /// <summary>Taps the home tile or menu text and waits for its page.</summary>
+        public static async Task<T> Open<T>(string tile) where T : Page
+        {
+            await Phone.Tap(await Phone.FindText(tile));
+            return await Shown<T>();
+        }
+
+        /// <summary>Navigates to the view model through the app's navigation service, as a tap on the main thread does.</summary>
+        public static Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel =>
+            Phone.OnMainThread(() => Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<TViewModel>());
+
+        /// <summary>Chooses the item in the picker with that title that offers it.</summary>
+        public static async Task Pick(string title, string item)
+        {
+            var picker = await Phone.Find<Picker>(p => p.Title == title && p.Items.Contains(item));
+            await Phone.OnMainThread(() => picker.SelectedIndex = picker.Items.IndexOf(item));
+            await Phone.WaitSettled();
+        }
+
+        /// <summary>The list rows shown, as the screen prints them.</summary>
+        public static Task<string[]> Rows() => Phone.OnMainThread(() => Phone.Screen(false).Split('\n').Where(l => l.StartsWith("  * ")).Select(l => l.Substring(4).Trim()).ToArray());
+
+        public static string LastAlert => UserDialogs.Instance.Shown.Last(d => d.Kind == DialogKind.Alert).Message;
 
         /// <summary>The text of the alerts, confirms and toasts shown since the app started.</summary>
         public static string Dialogs => string.Join("\n", UserDialogs.Instance.Shown.Where(d => d.Kind != DialogKind.Loading).Select(d => d.Title + ": " + d.Message));

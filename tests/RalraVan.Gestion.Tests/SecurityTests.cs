@@ -23,14 +23,10 @@ namespace RalraVan.Gestion.Tests
         {
             var session = await AppSession.StartAsync(login: true);
             await AppSession.Shown<HomeView>();
-            await Phone.OnMainThread(() => Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<SecurityViewModel>());
+            await AppSession.Navigate<SecurityViewModel>();
             await AppSession.Shown<SecurityView>();
             return session;
         }
-
-        /// <summary>The rows of the list shown, as the screen prints them ("NAME | e-mail").</summary>
-        static async Task<string[]> Rows() => (await Phone.OnMainThread(() => Phone.Screen(false)))
-            .Split('\n').Where(l => l.StartsWith("  * ")).Select(l => l.Substring(4).TrimEnd()).ToArray();
 
         static async Task Filter(string text)
         {
@@ -49,7 +45,7 @@ namespace RalraVan.Gestion.Tests
         /// <summary>Opens the details of the first user listed; returns its name as the details show it (from its e-mail).</summary>
         static async Task<string> OpenFirstUser()
         {
-            string row = (await Rows())[0];
+            string row = (await AppSession.Rows())[0];
             await TapText(row.Split(" | ")[0]);
             await AppSession.Shown<AccountUserDetailsView>();
             return row.Split(" | ")[1].Split('@')[0].Replace('.', ' ');
@@ -59,20 +55,20 @@ namespace RalraVan.Gestion.Tests
         public async Task UsersFilterByEveryWordOfTheNameAndOpenTheirDetails()
         {
             await using var session = await OpenSecurity();
-            var all = await Rows();
+            var all = await AppSession.Rows();
             Assert.Equal(20, all.Length);
             var words = all[0].Split(" | ")[0].Split(' ');
             string[] Matching(params string[] w) => all.Where(r => w.All(r.Split(" | ")[0].Contains)).OrderByDescending(r => r, StringComparer.CurrentCulture).ToArray();
 
             // Every word must be in the name, in any order and case; the matches are sorted Z to A.
             await Filter(words[1].ToLower());
-            Assert.Equal(Matching(words[1]), await Rows());
+            Assert.Equal(Matching(words[1]), await AppSession.Rows());
             await Filter($"{words[1]}  {words[0].ToLower()}");
-            Assert.Equal(Matching(words), await Rows());
+            Assert.Equal(Matching(words), await AppSession.Rows());
             await Filter("zzz");
-            Assert.Empty(await Rows());
+            Assert.Empty(await AppSession.Rows());
             await Filter("");
-            Assert.Equal(all, await Rows());
+            Assert.Equal(all, await AppSession.Rows());
 
             string row = all[0];
             await TapText(row.Split(" | ")[0]);
@@ -121,7 +117,7 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<SecurityView>();
             // The edit stays on the user: the filter finds it by its new name.
             await Filter("quiroga zulema");
-            Assert.Single(await Rows());
+            Assert.Single(await AppSession.Rows());
         }
 
         [Fact]
@@ -146,7 +142,7 @@ namespace RalraVan.Gestion.Tests
             await OpenFirstUser();
             await TapButton("ADMINISTRAR PERMISOS");
             await AppSession.Shown<ManagePermissionsView>();
-            var rows = await Rows();
+            var rows = await AppSession.Rows();
             Assert.Equal(Enum.GetNames(typeof(AppModuleNames)).Length, rows.Length);
             Assert.All(rows, r => Assert.StartsWith("[x] | ", r));
             Assert.Contains("[x] | Seguridad", rows);
@@ -154,7 +150,7 @@ namespace RalraVan.Gestion.Tests
             await TapText("Nuevo pedido");
             await TapText("Seguridad");
             await Phone.WaitSettled();
-            rows = await Rows();
+            rows = await AppSession.Rows();
             Assert.Contains("[ ] | Nuevo pedido", rows);
             Assert.Contains("[ ] | Seguridad", rows);
             Assert.Equal(rows.Length - 2, rows.Count(r => r.StartsWith("[x]")));

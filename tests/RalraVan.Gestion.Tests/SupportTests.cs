@@ -33,12 +33,6 @@ namespace RalraVan.Gestion.Tests
             return session;
         }
 
-        static async Task<T> Open<T>(string tile) where T : Page
-        {
-            await Phone.Tap(await Phone.FindText(tile));
-            return await AppSession.Shown<T>();
-        }
-
         static async Task Tap(string icon)
         {
             await Phone.Tap(await Phone.Find<ImageButton>(b => b.Source is FileImageSource f && f.File == icon));
@@ -51,13 +45,6 @@ namespace RalraVan.Gestion.Tests
             await Phone.WaitSettled();
         }
 
-        static async Task Pick(string title, string item)
-        {
-            var picker = await Phone.Find<Picker>(p => p.Title == title && p.Items.Contains(item));
-            await Phone.OnMainThread(() => picker.SelectedIndex = picker.Items.IndexOf(item));
-            await Phone.WaitSettled();
-        }
-
         static async Task Filter(string words)
         {
             await Phone.Type(await Phone.Find<Entry>(e => e.Placeholder == "Filtrar por nombre o código"), words);
@@ -66,14 +53,9 @@ namespace RalraVan.Gestion.Tests
 
         static Task Back() => Phone.OnMainThread(() => Application.Current.MainPage.SendBackButtonPressed());
 
-        static string LastAlert => UserDialogs.Instance.Shown.Last(d => d.Kind == DialogKind.Alert).Message;
-
-        /// <summary>The list rows shown, as the screen prints them.</summary>
-        static Task<string[]> Rows() => Phone.OnMainThread(() => Phone.Screen(false).Split('\n').Where(l => l.StartsWith("  * ")).Select(l => l.Substring(4).Trim()).ToArray());
-
         static async Task SetDays(int days)
         {
-            var config = await Open<ConfigView>("Configuración");
+            var config = await AppSession.Open<ConfigView>("Configuración");
             await Phone.Type(await Phone.Find<Entry>(e => e.Placeholder == "25"), days.ToString());
             await Phone.OnMainThread(() => ((IMenuItemController)config.ToolbarItems[0]).Activate());
             await Phone.WaitUntil(() => UserDialogs.Instance.Shown.Any(d => d.Message == "Configuración guardada correctamente"));
@@ -85,16 +67,16 @@ namespace RalraVan.Gestion.Tests
         public async Task NewTicketIsCheckedInOrderThenPostedWithItsPhotosAndVideo()
         {
             await using var session = await Start();
-            await Open<TicketRequestView>("Nuevo ticket");
+            await AppSession.Open<TicketRequestView>("Nuevo ticket");
             await Save();
-            Assert.Equal("Debe seleccionar una categoría", LastAlert);
-            await Pick("Seleccione una categoría", "Hardware");
+            Assert.Equal("Debe seleccionar una categoría", AppSession.LastAlert);
+            await AppSession.Pick("Seleccione una categoría", "Hardware");
             await Save();
-            Assert.Equal("Debe ingresar una descripción", LastAlert);
+            Assert.Equal("Debe ingresar una descripción", AppSession.LastAlert);
             var entries = await Phone.OnMainThread(() => Phone.Elements().OfType<Entry>().ToList());
             await Phone.Type(entries[1], "La impresora del mostrador no enciende");
             await Save();
-            Assert.Equal("Debe ingresar una observación", LastAlert);
+            Assert.Equal("Debe ingresar una observación", AppSession.LastAlert);
             await Phone.Type(entries[0], "Ana Pérez");
             await Phone.Type(await Phone.Find<Editor>(), "Desde ayer no prende.");
             await Tap("ic_camera");
@@ -102,13 +84,13 @@ namespace RalraVan.Gestion.Tests
             await Tap("ic_video");
             var player = await Phone.Find<VideoPlayer>();
             Assert.Equal(Mp4, File.ReadAllBytes(player.Source.File));
-            Assert.Equal(2, (await Rows()).Length);
+            Assert.Equal(2, (await AppSession.Rows()).Length);
 
             try
             {
                 DeviceStandIn.NetworkAccess = NetworkAccess.None;
                 await Save();
-                Assert.Equal("Sin conexión, intente nuevamente más tarde", LastAlert);
+                Assert.Equal("Sin conexión, intente nuevamente más tarde", AppSession.LastAlert);
                 await AppSession.Shown<TicketRequestView>();
             }
             finally
@@ -128,10 +110,10 @@ namespace RalraVan.Gestion.Tests
             Assert.Equal(new[] { Jpeg, Jpeg, Mp4 }, files.Select(f => f.Content));
 
             await Filter("mostrador");
-            Assert.Equal(new[] { $"TICKETS M {ticket.IdNovedad} | PENDIENTE | {ticket.FechaNovedad:dd/MM/yyyy HH:mm} | Hardware | Ana Pérez | La impresora del mostrador no enciende" }, await Rows());
+            Assert.Equal(new[] { $"TICKETS M {ticket.IdNovedad} | PENDIENTE | {ticket.FechaNovedad:dd/MM/yyyy HH:mm} | Hardware | Ana Pérez | La impresora del mostrador no enciende" }, await AppSession.Rows());
             await Back();
             await AppSession.Shown<HomeView>();
-            await Open<TicketRequestView>("Nuevo ticket");
+            await AppSession.Open<TicketRequestView>("Nuevo ticket");
             Assert.Equal("Ana Pérez", (await Phone.Find<Entry>()).Text);
         }
 
@@ -139,21 +121,21 @@ namespace RalraVan.Gestion.Tests
         public async Task AttachmentsStopAtFivePhotosAndOneVideo()
         {
             await using var session = await Start();
-            await Open<TicketRequestView>("Nuevo ticket");
+            await AppSession.Open<TicketRequestView>("Nuevo ticket");
             foreach (var icon in new[] { "ic_camera", "ic_gallery", "ic_camera", "ic_gallery", "ic_camera", "ic_camera", "ic_gallery" })
                 await Tap(icon);
             Assert.Equal(2, UserDialogs.Instance.Shown.Count(d => d.Message == "Solo se permiten cinco imágenes como máximo"));
-            Assert.Equal(5, (await Rows()).Length);
+            Assert.Equal(5, (await AppSession.Rows()).Length);
             await Tap("ic_video");
             await Tap("ic_video");
-            Assert.Equal("Solo se permite un video", LastAlert);
+            Assert.Equal("Solo se permite un video", AppSession.LastAlert);
         }
 
         [Fact]
         public async Task BackWithADraftAsksBeforeDiscardingAndKeepsTheRequester()
         {
             await using var session = await Start();
-            await Open<TicketRequestView>("Nuevo ticket");
+            await AppSession.Open<TicketRequestView>("Nuevo ticket");
             await Phone.Type(await Phone.Find<Entry>(), "Ana Pérez");
             await Tap("ic_camera");
             UserDialogs.Instance.ConfirmAnswers.Enqueue(false);
@@ -164,7 +146,7 @@ namespace RalraVan.Gestion.Tests
             await Tap("ic_back");
             await AppSession.Shown<HomeView>();
             Assert.DoesNotContain(session.Store.Clients.Values.SelectMany(c => c.Novelties), n => n.Interlocutor == "Ana Pérez");
-            await Open<TicketRequestView>("Nuevo ticket");
+            await AppSession.Open<TicketRequestView>("Nuevo ticket");
             Assert.Equal("Ana Pérez", (await Phone.Find<Entry>()).Text);
             Assert.DoesNotContain("Imágenes:", await Phone.OnMainThread(() => Phone.Screen(false)));
         }
@@ -173,19 +155,19 @@ namespace RalraVan.Gestion.Tests
         public async Task MyTicketsComeFromTheServerForTheConfiguredDaysAndStayOffline()
         {
             await using var session = await Start();
-            await Open<MyTicketsView>("Mis tickets");
-            Assert.Equal(new[] { "1002", "1001" }, (await Rows()).Select(r => r.Split(' ')[2]));
+            await AppSession.Open<MyTicketsView>("Mis tickets");
+            Assert.Equal(new[] { "1002", "1001" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Back();
             await SetDays(5000);
-            await Open<MyTicketsView>("Mis tickets");
-            Assert.Equal(new[] { "1002", "1001", "950" }, (await Rows()).Select(r => r.Split(' ')[2]));
+            await AppSession.Open<MyTicketsView>("Mis tickets");
+            Assert.Equal(new[] { "1002", "1001", "950" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Back();
             try
             {
                 DeviceStandIn.NetworkAccess = NetworkAccess.None;
                 session.Store.Clients.Values.ToList().ForEach(c => c.Novelties.Clear());
-                await Open<MyTicketsView>("Mis tickets");
-                Assert.Equal(new[] { "1002", "1001", "950" }, (await Rows()).Select(r => r.Split(' ')[2]));
+                await AppSession.Open<MyTicketsView>("Mis tickets");
+                Assert.Equal(new[] { "1002", "1001", "950" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             }
             finally
             {
@@ -202,19 +184,19 @@ namespace RalraVan.Gestion.Tests
         {
             await using var session = await Start();
             await SetDays(5000);
-            await Open<MyTicketsView>("Mis tickets");
+            await AppSession.Open<MyTicketsView>("Mis tickets");
             await Tap("ic_filter");
-            async Task<string> Shown() => string.Join(",", (await Rows()).Select(r => r.Split(' ')[2]));
+            async Task<string> Shown() => string.Join(",", (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
 
             await Filter("FACTURA esperando");
             Assert.Equal("1001", await Shown());
             await Filter("");
-            await Pick("Seleccione una categoría", "Hardware");
+            await AppSession.Pick("Seleccione una categoría", "Hardware");
             Assert.Equal("950", await Shown());
-            await Pick("Seleccione una categoría", "TODOS");
-            await Pick("Seleccione un estado", "EN CURSO");
+            await AppSession.Pick("Seleccione una categoría", "TODOS");
+            await AppSession.Pick("Seleccione un estado", "EN CURSO");
             Assert.Equal("1002", await Shown());
-            await Pick("Seleccione un estado", "TODOS");
+            await AppSession.Pick("Seleccione un estado", "TODOS");
             var dates = await Phone.OnMainThread(() => Phone.Elements().OfType<DatePicker>().ToList());
             await Phone.OnMainThread(() => { dates[0].Date = new DateTime(2024, 5, 1); dates[1].Date = new DateTime(2024, 5, 10); });
             await Phone.Tap(await Phone.Find<CheckBox>());
@@ -228,17 +210,17 @@ namespace RalraVan.Gestion.Tests
         public async Task MyPendingsComeFromTheServerFilterAndOpenTheirDetails()
         {
             await using var session = await Start();
-            await Open<MyPendingsView>("Mis pendientes");
-            Assert.Equal(new[] { "2001" }, (await Rows()).Select(r => r.Split(' ')[2]));
+            await AppSession.Open<MyPendingsView>("Mis pendientes");
+            Assert.Equal(new[] { "2001" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Back();
             await SetDays(5000);
-            await Open<MyPendingsView>("Mis pendientes");
+            await AppSession.Open<MyPendingsView>("Mis pendientes");
             await Tap("ic_filter");
-            await Pick("Seleccione un estado", "REALIZADO");
-            Assert.Equal(new[] { "1980" }, (await Rows()).Select(r => r.Split(' ')[2]));
+            await AppSession.Pick("Seleccione un estado", "REALIZADO");
+            Assert.Equal(new[] { "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Tap("ic_clear_filter");
             await Filter("nada coincide");
-            Assert.Equal(new[] { "2001", "1980" }, (await Rows()).Select(r => r.Split(' ')[2]));
+            Assert.Equal(new[] { "2001", "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Phone.Tap(await Phone.FindText("Capacitación módulo de stock"));
             await AppSession.Shown<PendingDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));

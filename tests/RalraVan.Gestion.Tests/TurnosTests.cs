@@ -30,7 +30,7 @@ namespace RalraVan.Gestion.Tests
 
         static async Task<TPage> Open<TViewModel, TPage>() where TViewModel : IMvxViewModel where TPage : Page
         {
-            _ = Navigate<TViewModel>();
+            _ = AppSession.Navigate<TViewModel>();
             return await AppSession.Shown<TPage>();
         }
 
@@ -49,14 +49,6 @@ namespace RalraVan.Gestion.Tests
 
         static async Task Back() => await Phone.Tap(await Phone.Find<ImageButton>());
 
-        /// <summary>Chooses the item in the picker with that title that offers it.</summary>
-        static async Task Pick(string title, string item)
-        {
-            var picker = await Phone.Find<Picker>(p => p.Title == title && p.Items.Contains(item));
-            await Phone.OnMainThread(() => picker.SelectedIndex = picker.Items.IndexOf(item));
-            await Phone.WaitSettled();
-        }
-
         static async Task SetDate(DateTime date)
         {
             await Phone.OnMainThread(() => Phone.Elements().OfType<DatePicker>().First().Date = date);
@@ -68,20 +60,15 @@ namespace RalraVan.Gestion.Tests
         /// <summary>Waits until the screen shows the text.</summary>
         static Task Shows(string text) => Phone.WaitUntil(() => Phone.Screen(false).Contains(text));
 
-        static string LastAlert => UserDialogs.Instance.Shown.Last(d => d.Kind == DialogKind.Alert).Message;
-
         /// <summary>Taps the button and expects that alert.</summary>
         static async Task Alerts(string button, string alert)
         {
             await Tap(button);
-            Assert.Equal(alert, LastAlert);
+            Assert.Equal(alert, AppSession.LastAlert);
         }
 
         static Turno Stored(AppSession session, TipoCalendarioEnum type) =>
             session.Store.Clients["10045"].Turnos.SingleOrDefault(t => t.TipoCalendario == type && t.FechaHoraDesde.Date == DateTime.Today.AddDays(3));
-
-        static Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel =>
-            Phone.OnMainThread(() => Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<TViewModel>());
 
         [Fact]
         public async Task NewTurnoOffersTheEnabledCalendarsAndOpensTheirFlows()
@@ -104,9 +91,9 @@ namespace RalraVan.Gestion.Tests
         {
             await using var session = await Start();
             session.Store.Calendarios.ForEach(c => c.Habilitado = false);
-            await Navigate<NuevoTurnoViewModel>();
+            await AppSession.Navigate<NuevoTurnoViewModel>();
             await Phone.WaitSettled();
-            Assert.Equal("No hay calendarios disponibles", LastAlert);
+            Assert.Equal("No hay calendarios disponibles", AppSession.LastAlert);
             Assert.IsType<HomeView>(await Phone.OnMainThread(() => Phone.ShownPages().Single()));
         }
 
@@ -114,9 +101,9 @@ namespace RalraVan.Gestion.Tests
         static async Task Hold()
         {
             await NewTurno<NuevoTurnoFechaHoraView>("BOTADO");
-            await Pick("Seleccione..", "Viento Norte");
+            await AppSession.Pick("Seleccione..", "Viento Norte");
             await SetDate(DateTime.Today.AddDays(3));
-            await Pick("Seleccione un horario", "10:00");
+            await AppSession.Pick("Seleccione un horario", "10:00");
             await Tap("Iniciar Reserva");
             await AppSession.Shown<NuevoTurnoDetallesView>();
         }
@@ -131,12 +118,12 @@ namespace RalraVan.Gestion.Tests
             var date = await Phone.Find<DatePicker>();
             Assert.Equal((DateTime.Today, DateTime.Today.AddDays(30)), (date.MinimumDate, date.MaximumDate));
             await Alerts("Iniciar Reserva", "Seleccione una embarcacion");
-            await Pick("Seleccione..", "Viento Norte");
+            await AppSession.Pick("Seleccione..", "Viento Norte");
             await Alerts("Iniciar Reserva", "Horario no valido, seleccione otro");
             await SetDate(DateTime.Today.AddDays(3));
             await Shows($"[Date {Day}]\nSeleccione una embarcacion\n[Picker Seleccione..] Viento Norte (Lucero del Alba | Viento Norte)\n"
                 + "Seleccione un horario\n[Picker Seleccione un horario]  (08:00 | 08:30 | 09:00 |");
-            await Pick("Seleccione un horario", "10:00");
+            await AppSession.Pick("Seleccione un horario", "10:00");
             await Tap("Iniciar Reserva");
             await AppSession.Shown<NuevoTurnoDetallesView>();
             Assert.Equal(TipoTurnoEnum.ReservaTemporal, Stored(session, TipoCalendarioEnum.BOTADO).TipoTurno);
@@ -152,10 +139,10 @@ namespace RalraVan.Gestion.Tests
             var returns = Enumerable.Range(0, 22).Select(i => DateTime.Today.AddHours(12 + i / 2.0).ToString("HH:mm"));
             Assert.Contains($"[Picker Seleccione..]  ({string.Join(" | ", returns)})\nDESTINO", await Screen());
             await Alerts("Finalizar Reserva", "Hora de regreso no valida");
-            await Pick("Seleccione..", "14:00");
+            await AppSession.Pick("Seleccione..", "14:00");
             await Alerts("Finalizar Reserva", "Destino no valido");
             Assert.DoesNotContain("DETALLE DESTINO", await Screen());
-            await Pick("Seleccione..", "Otro destino");
+            await AppSession.Pick("Seleccione..", "Otro destino");
             await Shows("DETALLE DESTINO");
             await Alerts("Finalizar Reserva", "Detalle del destino no valido");
             await Phone.Type(await Phone.Find<Entry>(e => e.Placeholder == "Ingrese detalle del destino"), "Tigre");
@@ -206,15 +193,15 @@ namespace RalraVan.Gestion.Tests
             await using var session = await Start();
             await NewTurno<NuevoTurnoMantenimientoView>("MANTENIMIENTO");
             await Alerts("Finalizar Reserva", "Seleccione una embarcacion");
-            await Pick("Seleccione..", "Lucero del Alba");
+            await AppSession.Pick("Seleccione..", "Lucero del Alba");
             await SetDate(DateTime.Today.AddDays(3));
             await Alerts("Finalizar Reserva", "Horario desde no valido, seleccione otro");
-            await Pick("Seleccione un horario desde", "09:00");
+            await AppSession.Pick("Seleccione un horario desde", "09:00");
             await Shows("[Picker Seleccione un horario hasta]  (10:00 | 11:00 | 12:00 | 13:00)\n");
             await Alerts("Finalizar Reserva", "Horario hasta no valido, seleccione otro");
-            await Pick("Seleccione un horario hasta", "11:00");
+            await AppSession.Pick("Seleccione un horario hasta", "11:00");
             await Alerts("Finalizar Reserva", "Tipo de Servicio no valido, seleccione otro");
-            await Pick("Seleccione un tipo de servicio", "Cambio de aceite");
+            await AppSession.Pick("Seleccione un tipo de servicio", "Cambio de aceite");
             await Alerts("Finalizar Reserva", "Turno Confirmado");
             await AppSession.Shown<HomeView>();
             var turno = Stored(session, TipoCalendarioEnum.MANTENIMIENTO);
@@ -227,9 +214,9 @@ namespace RalraVan.Gestion.Tests
             await using var session = await Start();
             await NewTurno<NuevoTurnoGenericoView>("RESTAURANTE");
             await SetDate(DateTime.Today.AddDays(3));
-            await Pick("Seleccione un horario desde", "12:30");
+            await AppSession.Pick("Seleccione un horario desde", "12:30");
             await Shows("[Picker Seleccione un horario hasta]  (13:00 | 13:30 | 14:00)\n");
-            await Pick("Seleccione un horario hasta", "14:00");
+            await AppSession.Pick("Seleccione un horario hasta", "14:00");
             await Alerts("Finalizar Reserva", "Turno Confirmado");
             await AppSession.Shown<HomeView>();
             var turno = Stored(session, TipoCalendarioEnum.RESTAURANTE);
@@ -267,7 +254,7 @@ namespace RalraVan.Gestion.Tests
             await Open<MisTurnosViewModel, MisTurnosView>();
             session.Store.AnticipacionCancelacion = TimeSpan.FromDays(36500);
             await Tap("CANCELAR");
-            Assert.Equal("El turno no puede ser cancelado en este momento.", LastAlert);
+            Assert.Equal("El turno no puede ser cancelado en este momento.", AppSession.LastAlert);
             Assert.Contains("Cambio de aceite", await Screen());
             Assert.Equal(2, session.Store.Clients["10045"].Turnos.Count);
         }
@@ -279,14 +266,14 @@ namespace RalraVan.Gestion.Tests
             DeviceStandIn.NetworkAccess = NetworkAccess.None;
             try
             {
-                await Navigate<MisTurnosViewModel>();
+                await AppSession.Navigate<MisTurnosViewModel>();
                 await Phone.WaitSettled();
             }
             finally
             {
                 DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
             }
-            Assert.Equal("Sin conexión, intente nuevamente más tarde", LastAlert);
+            Assert.Equal("Sin conexión, intente nuevamente más tarde", AppSession.LastAlert);
             Assert.IsType<HomeView>(await Phone.OnMainThread(() => Phone.ShownPages().Single()));
         }
     }
