@@ -73,6 +73,11 @@ namespace RalraVan.Gestion.Tests
             string row = all[0];
             await TapText(row.Split(" | ")[0]);
             await AppSession.Shown<AccountUserDetailsView>();
+            // The same row opens again.
+            await Phone.OnMainThread(() => Application.Current.MainPage.SendBackButtonPressed());
+            await AppSession.Shown<SecurityView>();
+            await TapText(row.Split(" | ")[0]);
+            await AppSession.Shown<AccountUserDetailsView>();
             string email = row.Split(" | ")[1];
             string screen = await Phone.OnMainThread(() => Phone.Screen(false));
             Assert.Contains("[Entry ] " + email.Split('@')[0].Replace('.', ' '), screen);

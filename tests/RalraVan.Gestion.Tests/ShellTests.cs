@@ -111,6 +111,9 @@ namespace RalraVan.Gestion.Tests
                 await Phone.WaitUntil(() => Phone.ShownPages().Any(p => p.GetType() == tilePage), 10);
                 await BackToHome();
             }
+            // The entry chosen last opens again.
+            await OpenMenu("Acerca de");
+            await AppSession.Shown<AboutUsView>();
         }
 
         [Fact]
@@ -202,7 +205,6 @@ namespace RalraVan.Gestion.Tests
             Assert.Matches("^[0-9a-f]{16}$", DeviceStandIn.ClipboardText);
             Assert.EndsWith("Id del dispositivo copiado al portapapeles", AppSession.Dialogs);
             await BackToHome();
-            // The menu entry is still the selected one, so the tile opens the page again.
             await Phone.Tap(await Phone.Find<Label>(l => l.Text == "Configuración" && In<HomeItemComponent>(l)));
             await AppSession.Shown<ConfigView>();
             string screen = await Phone.OnMainThread(() => Phone.Screen());

@@ -55,7 +55,10 @@ namespace RalraVan.Gestion.Tests
         [InlineData(false)]
         public async Task KeepLoggedInDecidesThePageOnRestart(bool keep)
         {
-            await using var session = await AppSession.StartAsync();
+            // A login kept before, then closed: the next login stores what its box says.
+            await using var session = await AppSession.StartAsync(login: true);
+            await ShellTests.OpenMenu("Cerrar sesión");
+            await AppSession.Shown<LoginView>();
             if (!keep)
                 await Phone.Tap(await Phone.Find<CheckBox>());
             await session.Login("cliente", "clave123");

@@ -175,6 +175,11 @@ namespace RalraVan.Gestion.Tests
             }
             await Phone.Tap(await Phone.FindText("Cambio de impresora fiscal"));
             await AppSession.Shown<TicketDetailsView>();
+            // The same row opens again.
+            await Back();
+            await AppSession.Shown<MyTicketsView>();
+            await Phone.Tap(await Phone.FindText("Cambio de impresora fiscal"));
+            await AppSession.Shown<TicketDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));
             Assert.Contains("TICKETS M 950\nFINALIZADO\n01/08/2022 10:00\nHardware\nMartín Ruiz\nDescripción\nCambio de impresora fiscal\nDetalle\nSe reemplazó el equipo.", text.Replace("\r", ""));
         }
@@ -221,6 +226,10 @@ namespace RalraVan.Gestion.Tests
             await Tap("ic_clear_filter");
             await Filter("nada coincide");
             Assert.Equal(new[] { "2001", "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
+            await Phone.Tap(await Phone.FindText("Capacitación módulo de stock"));
+            await AppSession.Shown<PendingDetailsView>();
+            await Back();
+            await AppSession.Shown<MyPendingsView>();
             await Phone.Tap(await Phone.FindText("Capacitación módulo de stock"));
             await AppSession.Shown<PendingDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));

@@ -296,12 +296,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 			userDialogs.HideLoading();
 
 			// ModifyKeepLoggedStatus.
-			if (KeepLoggedIn)
-			{
-				// The setting is only ever set to true here; unticking the option does not write
-				// false.
-				appSettings.KeepLoggedIn = true;
-			}
+			appSettings.KeepLoggedIn = KeepLoggedIn;
 
 			await navigationService.Navigate<MainViewModel>();
 		}

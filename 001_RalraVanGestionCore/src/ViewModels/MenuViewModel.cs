@@ -168,6 +168,10 @@ namespace RalraVan.Gestion.Core.ViewModels
 				return;
 			}
 
+			// Clearing the selection first lets the same item be chosen again, even when the
+			// user cancels the close-session confirmation.
+			MasterSelectedItem = null;
+
 			// Sync and CloseSession are found by comparing the label with the current translation;
 			// two items sharing a label would both take that branch.
 			if (i.LabelText.Equals(translatorHelper.GetString("Sync")))
@@ -188,10 +192,6 @@ namespace RalraVan.Gestion.Core.ViewModels
 			// and navigate to the item's TargetType.
 			if (i.LabelText.Equals(translatorHelper.GetString("CloseSession")))
 			{
-				// Clearing the selection first lets the same item be chosen again, even when the
-				// user cancels the confirmation.
-				MasterSelectedItem = null;
-
 				if (!await userDialogs.ConfirmAsync(
 					translatorHelper.GetString("DoYouReallyWantToCloseSession"),
 					translatorHelper.GetString("ApplicationName")

@@ -40,6 +40,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         private ObservableCollection<SupportNoveltyState> supportStates = new ObservableCollection<SupportNoveltyState>();
         private SupportNoveltyState supportStateSelected;
+        private SupportPending supportPendingSelected;
 
         private string descriptionDetailFilter;
 
@@ -312,6 +313,18 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         public string VersionNumber => AppInfo.VersionString;
 
+        public SupportPending SupportPendingSelected
+        {
+            get => supportPendingSelected;
+            set
+            {
+                if (Equals(supportPendingSelected, value)) return;
+
+                supportPendingSelected = value;
+                RaisePropertyChanged(() => SupportPendingSelected);
+            }
+        }
+
         #endregion
 
         #region Commands
@@ -388,11 +401,15 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         private async Task OpenPendingDetails(SupportPending detail)
         {
+            if (detail == null) return;
+
             // Passes the selected case to the details screen through PendingDetailsViewModelArgs.
             await navigationService.Navigate<PendingDetailsViewModel, PendingDetailsViewModelArgs>(new PendingDetailsViewModelArgs()
             {
                 PendingDetails = detail
             });
+
+            SupportPendingSelected = null;
         }
 
         private async Task ApplyFilter()

@@ -42,6 +42,7 @@ namespace RalraVan.Gestion.Core.ViewModels
         /// </summary>
         private List<SupportTicket> allTickets = new List<SupportTicket>();
         private ObservableCollection<SupportTicket> myTickets = new ObservableCollection<SupportTicket>();
+        private SupportTicket supportTicketSelected;
         private ObservableCollection<SupportNoveltyCategory> supportCategories = new ObservableCollection<SupportNoveltyCategory>();
         private SupportNoveltyCategory supportCategorySelected;
         private ObservableCollection<SupportNoveltyState> supportStates = new ObservableCollection<SupportNoveltyState>();
@@ -295,6 +296,23 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         public string VersionNumber => AppInfo.VersionString;
 
+        public SupportTicket SupportTicketSelected
+        {
+            get => supportTicketSelected;
+
+            set
+            {
+                if (Equals(supportTicketSelected, value))
+                {
+                    return;
+                }
+
+                supportTicketSelected = value;
+
+                RaisePropertyChanged(() => SupportTicketSelected);
+            }
+        }
+
         public SandboxedCommand<SupportTicket> OpenTicketDetailsCommand
         {
             get => openTicketDetailsCommand;
@@ -447,10 +465,20 @@ namespace RalraVan.Gestion.Core.ViewModels
             userDialogs.HideLoading();
         }
 
-        private async Task OpenTicketDetails(SupportTicket detail) => await this.navigationService.Navigate<TicketDetailsViewModel, TicketDetailsViewModelArgs>(new TicketDetailsViewModelArgs()
+        private async Task OpenTicketDetails(SupportTicket detail)
         {
-            TicketDetails = detail
-        });
+            if (detail == null)
+            {
+                return;
+            }
+
+            await this.navigationService.Navigate<TicketDetailsViewModel, TicketDetailsViewModelArgs>(new TicketDetailsViewModelArgs()
+            {
+                TicketDetails = detail
+            });
+
+            SupportTicketSelected = null;
+        }
 
         /// <summary>
         /// Filters run in order: words, category, state, date, each narrowing the previous result.

@@ -73,6 +73,20 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
 
         public string Title => Strings.Security;
 
+        private AccountUser _accountUserSelected;
+
+        public AccountUser AccountUserSelected
+        {
+            get => _accountUserSelected;
+            set
+            {
+                if (Equals(_accountUserSelected, value))
+                    return;
+                _accountUserSelected = value;
+                RaisePropertyChanged(() => AccountUserSelected);
+            }
+        }
+
         #endregion
 
         #region commands
@@ -230,7 +244,10 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
 
         private async Task OpenAccountUserDetails(AccountUser detail)
         {
+            if (detail == null)
+                return;
             await navigationService.Navigate<AccountUserDetailsViewModel, AccountUser>(detail);
+            AccountUserSelected = null;
         }
 
         private async Task AddNewUser()
