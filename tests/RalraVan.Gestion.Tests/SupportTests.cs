@@ -196,6 +196,7 @@ namespace RalraVan.Gestion.Tests
             await Filter("FACTURA esperando");
             Assert.Equal("1001", await Shown());
             await Filter("");
+            Assert.Equal("1002,1001,950", await Shown());
             await AppSession.Pick("Seleccione una categoría", "Hardware");
             Assert.Equal("950", await Shown());
             await AppSession.Pick("Seleccione una categoría", "TODOS");
@@ -221,6 +222,14 @@ namespace RalraVan.Gestion.Tests
             await SetDays(5000);
             await AppSession.Open<MyPendingsView>("Mis pendientes");
             await Tap("ic_filter");
+            // The date range takes whole days: its last day keeps pending 2001 of 01/06/2024 08:00.
+            var dates = await Phone.OnMainThread(() => Phone.Elements().OfType<DatePicker>().ToList());
+            await Phone.OnMainThread(() => { dates[0].Date = new DateTime(2024, 5, 1); dates[1].Date = new DateTime(2024, 6, 1); });
+            var dateFilter = await Phone.Find<CheckBox>();
+            await Phone.Tap(dateFilter);
+            await Phone.WaitSettled();
+            Assert.Equal(new[] { "2001" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
+            await Phone.Tap(dateFilter);
             await AppSession.Pick("Seleccione un estado", "REALIZADO");
             Assert.Equal(new[] { "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Tap("ic_clear_filter");

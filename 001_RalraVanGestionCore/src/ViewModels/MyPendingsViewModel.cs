@@ -433,13 +433,12 @@ namespace RalraVan.Gestion.Core.ViewModels
                 {
                     if (lstPendingsFilter.Any())
                     {
-                        // Both bounds are inclusive and compare the full DateTime, time of day
-                        // included.
-                        lstPendingsFilter = lstPendingsFilter.Where(mt => mt.NoveltyDate >= FromDate && mt.NoveltyDate <= ToDate).ToList();
+                        // Both bounds are inclusive and compare calendar days.
+                        lstPendingsFilter = lstPendingsFilter.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList();
                     }
                     else
                     {
-                        lstPendingsFilter = MyPendings.Where(mt => mt.NoveltyDate >= FromDate && mt.NoveltyDate <= ToDate).ToList();
+                        lstPendingsFilter = MyPendings.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList();
                     }
                 }
 

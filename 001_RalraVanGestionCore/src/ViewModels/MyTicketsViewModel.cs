@@ -542,8 +542,12 @@ namespace RalraVan.Gestion.Core.ViewModels
                         : FromDate.Date == ToDate.Date ? MyTickets.Where(mt => mt.NoveltyDate.Date == FromDate.Date).ToList() : MyTickets.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList();
                 }
 
-                // If no filter was set at all, ticketByDescription is still empty here and the
-                // list ends up empty.
+                // With no filter set at all, the list shows every ticket.
+                if (string.IsNullOrEmpty(DescriptionDetailFilter) && SupportCategorySelected == null && SupportStateSelected == null && !FilterDate)
+                {
+                    ticketByDescription = MyTickets.ToList();
+                }
+
                 MyTickets.Clear();
 
                 MyTickets.AddRange(ticketByDescription.OrderByDescending(ft => ft.NoveltyDate));
