@@ -109,6 +109,9 @@ namespace RalraVan.Gestion.Tests
             await Phone.Type(await Phone.Find<Entry>(), "de ca");
             await Phone.WaitSettled();
             Assert.Equal(new[] { "CAB-012" }, await Codes());
+            await Tap("CAB-012");
+            Assert.Contains("$ 15300\nCAMBIABLE\nBONIFICABLE\n", await Screen());
+            await TapIcon("ic_close");
             await Phone.Type(await Phone.Find<Entry>(), "");
             await Phone.WaitSettled();
             Assert.Equal(6, (await Codes()).Length);
@@ -158,6 +161,8 @@ namespace RalraVan.Gestion.Tests
             await TapIcon("ic_multiselect");
             await Tap("BEN-500");
             await Tap("FIL-220");
+            await Tap("DEF-300");
+            await Tap("DEF-300");
             await TapIcon("ic_multiselect");
             await Tap("CONFIRMAR");
             Assert.Contains("Debe ingresar un valor", await Screen());
@@ -194,6 +199,7 @@ namespace RalraVan.Gestion.Tests
             await Tab("PRODUCTOS");
             foreach (var code in new[] { "ACE-1040", "BEN-500", "CAB-012" })
                 await Step(code, "+");
+            await Phone.Type(await Phone.Find<Entry>(), "cabo");
             await Tab("CARRITO");
             Assert.Contains("* BEN-500 | Bengala de mano roja | Cantidad: 1 x $ 4300 | $ 4300\n  * CAB-012", await Screen());
             Assert.Contains("Total:\n$ 28050.5", await Screen());
@@ -203,11 +209,15 @@ namespace RalraVan.Gestion.Tests
             Assert.DoesNotContain("BEN-500", await Screen());
             Assert.Contains("Total:\n$ 23750.5", await Screen());
             await Tab("PRODUCTOS");
+            await Phone.Type(await Phone.Find<Entry>(), "");
             await InRow("BEN-500", "0");
 
             await Tab("RESUMEN");
             Assert.Contains("Total:\n$ 23750.5", await Screen());
             await Phone.Type(await Phone.Find<Editor>(), "Entregar por la mañana");
+            await Tab("CARRITO");
+            await Tab("RESUMEN");
+            Assert.Contains("[Editor Observaciones] Entregar por la mañana", await Screen());
             await Tap("GUARDAR");
             await AppSession.Shown<OrdersListView>();
             Assert.Contains("! Alert: RalraVan Gestión: Pedido guardado con éxito", await Screen());
@@ -264,15 +274,18 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<OrdersProductsView>();
             await InRow("CAB-012", "2");
             await InRow("BEN-500", "1");
+            await Step("CAB-012", "+");
             await Step("BEN-500", "-");
             await Tab("RESUMEN");
             Assert.Contains("[Editor Observaciones] Primero", await Screen());
             await Phone.Type(await Phone.Find<Editor>(), "Editado");
             await Tap("GUARDAR");
             await AppSession.Shown<OrdersListView>();
-            Assert.Matches(@"No enviado \| Productos: +1 \| Total: \$ 30600 \| Editado \| CONFIRMAR\n[^*]*$", await Screen());
+            Assert.Matches(@"No enviado \| Productos: +1 \| Total: \$ 45900 \| Editado \| CONFIRMAR\n[^*]*$", await Screen());
             Assert.Equal(1, await Sql<int>("select count(*) from [Order]"));
-            Assert.Equal(1, await Sql<int>("select count(*) from [Order] where Remark = 'Editado' and OrderProductsBlobbed like '%\"CAB-012\",\"Amount\":2.0%' and OrderProductsBlobbed not like '%BEN-500%'"));
+            Assert.Equal(1, await Sql<int>("select count(*) from [Order] where Remark = 'Editado' and OrderProductsBlobbed like '%\"CAB-012\",\"Amount\":3.0,\"Price\":15300.0%' and OrderProductsBlobbed not like '%BEN-500%'"));
+            await TapIcon("ic_back");
+            await AppSession.Shown<HomeView>();
         }
 
         [Fact]

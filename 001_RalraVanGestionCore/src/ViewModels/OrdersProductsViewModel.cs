@@ -134,9 +134,8 @@ namespace RalraVan.Gestion.Core.ViewModels
                 {
                     var productToChange = products.FirstOrDefault(p => p.ProductId == prd.ProductId);
                     productToChange.Amount = prd.Amount;
-                    // SellPrice is replaced by the trolley price times the amount. For example,
-                    // 2.50 with amount 4 gives 10.00.
-                    productToChange.SellPrice = prd.SellPrice * prd.Amount;
+                    // SellPrice is replaced by the unit price kept in the trolley.
+                    productToChange.SellPrice = prd.SellPrice;
                 }
             }
 
@@ -516,9 +515,10 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         private void CleanProductAmount(RemoveShoppingTrolleyItemMessage itemMessage)
         {
-            // Only the shown list is searched. A message with no matching item is ignored.
+            // Every row is searched, shown or hidden by the filters. A message with no matching
+            // item is ignored.
             var productToClean =
-                OrderProducts.FirstOrDefault(p => p.ItemCode == itemMessage.Product.ProductId);
+                allOrderProducts.FirstOrDefault(p => p.ItemCode == itemMessage.Product.ProductId);
             if (productToClean == null)
                 return;
             productToClean.ItemAmount = 0;

@@ -128,6 +128,23 @@ namespace RalraVan.Gestion.Core.ViewModels
             base.ViewAppearing();
         }
 
+        /// <summary>
+        /// Writes the typed remarks to the stored trolley, if it still exists, for ViewAppearing to
+        /// read back.
+        /// </summary>
+        public override async void ViewDisappearing()
+        {
+            var savedProducts = await productShopingItemsListRepository.GetItemAsync();
+
+            if (savedProducts != null)
+            {
+                savedProducts.OrderRemarks = OrderRemarks;
+                await productShopingItemsListRepository.UpdateItemAsync(savedProducts);
+            }
+
+            base.ViewDisappearing();
+        }
+
         #endregion
         #endregion
 
@@ -310,8 +327,10 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             userDialogs.HideLoading();
             await userDialogs.AlertAsync(translatorHelper.GetString("OrderSavedSuccessfully"), translatorHelper.GetString("ApplicationName"), translatorHelper.GetString("Ok"));
-            // The list is opened first and the root then removed from the stack, so the user lands
-            // on the orders list with the flow closed.
+            // An orders list left below the flow (an edit starts there) is removed, a new list is
+            // opened and the root then removed from the stack, so the user lands on one orders list
+            // with the flow closed.
+            await navigationService.ChangePresentation(new MvxRemovePresentationHint(typeof(OrdersListViewModel)));
             await navigationService.Navigate<OrdersListViewModel>();
             await navigationService.ChangePresentation(new MvxRemovePresentationHint(typeof(OrdersRootViewModel)));
             // The stored trolley is deleted only after the order has been stored and the flow

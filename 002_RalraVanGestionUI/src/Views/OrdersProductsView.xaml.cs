@@ -730,8 +730,8 @@ namespace RalraVan.Gestion.UI.Views
                 if (collection.SelectedItems is null)
                     return;
                 // In multiple mode each selection change toggles one product. A newly added, still
-                // unchecked item gets checked. Otherwise the first item of the previous selection
-                // is unchecked and dropped from the group.
+                // unchecked item gets checked. Otherwise the item that left the selection is
+                // unchecked and dropped from the group.
                 var current = (OrderProductItemViewModel)e?.CurrentSelection.LastOrDefault();
                 if (current != null && !current.IsSelected)
                 {
@@ -739,7 +739,7 @@ namespace RalraVan.Gestion.UI.Views
                 }
                 else
                 {
-                    var selectedItem = (OrderProductItemViewModel)e?.PreviousSelection.FirstOrDefault();
+                    var selectedItem = (OrderProductItemViewModel)e?.PreviousSelection.Except(e.CurrentSelection).FirstOrDefault();
                     if (selectedItem != null)
                     {
                         selectedItem.IsSelected = false;

@@ -28,19 +28,18 @@ namespace RalraVan.Gestion.UI.Views
             productDetailName.SetBinding(Label.TextProperty, "ProductName");
             productDetailStock.SetBinding(Label.TextProperty, "Stock");
             productDetailPrice.SetBinding(Label.TextProperty, "SellPrice", BindingMode.TwoWay, new Converters.FloatToPriceConverter());
-            productDetailChangeable.SetBinding(Label.IsVisibleProperty, "Changeable");
-            productDetailBonifiable.SetBinding(Label.IsVisibleProperty, "IsBonifiable");
+            productDetailChangeable.SetBinding(Label.IsVisibleProperty, new Binding("Changeable", source: item));
+            productDetailBonifiable.SetBinding(Label.IsVisibleProperty, new Binding("IsBonifiable", source: item));
 
-            // Each label gets its own context because the overlay's other labels bind to the
-            // page's indexer keys, like [Code]. Setting the context on the whole overlay would
-            // break them.
+            // Each value label gets its own context because the overlay's other labels bind to
+            // the page's indexer keys, like [Code]. Setting the context on the whole overlay would
+            // break them. The two flag labels keep the page's context for their [IsChangeable] and
+            // [IsBonifiable] texts; only their visibility binds to the product.
             productDetailCode.BindingContext = item;
             productDetailPackaging.BindingContext = item;
             productDetailName.BindingContext = item;
             productDetailStock.BindingContext = item;
             productDetailPrice.BindingContext = item;
-            productDetailChangeable.BindingContext = item;
-            productDetailBonifiable.BindingContext = item;
 
             // The overlay spans the filter's row, so the filter is hidden until the overlay is
             // closed.
