@@ -77,6 +77,9 @@ namespace RalraVan.Gestion.Tests
         public static Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel =>
             Phone.OnMainThread(() => Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<TViewModel>());
 
+        /// <summary>The phone's back button.</summary>
+        public static Task Back() => Phone.OnMainThread(() => Application.Current.MainPage.SendBackButtonPressed());
+
         /// <summary>Chooses the item in the picker with that title that offers it.</summary>
         public static async Task Pick(string title, string item)
         {

@@ -74,7 +74,7 @@ namespace RalraVan.Gestion.Tests
             await TapText(row.Split(" | ")[0]);
             await AppSession.Shown<AccountUserDetailsView>();
             // The same row opens again.
-            await Phone.OnMainThread(() => Application.Current.MainPage.SendBackButtonPressed());
+            await AppSession.Back();
             await AppSession.Shown<SecurityView>();
             await TapText(row.Split(" | ")[0]);
             await AppSession.Shown<AccountUserDetailsView>();

@@ -51,7 +51,16 @@ namespace RalraVan.Gestion.Tests
             await Phone.WaitSettled();
         }
 
-        static Task Back() => Phone.OnMainThread(() => Application.Current.MainPage.SendBackButtonPressed());
+        /// <summary>Sets the date range and ticks the date filter; returns its box.</summary>
+        static async Task<CheckBox> FilterDates(DateTime from, DateTime to)
+        {
+            var dates = await Phone.OnMainThread(() => Phone.Elements().OfType<DatePicker>().ToList());
+            await Phone.OnMainThread(() => { dates[0].Date = from; dates[1].Date = to; });
+            var box = await Phone.Find<CheckBox>();
+            await Phone.Tap(box);
+            await Phone.WaitSettled();
+            return box;
+        }
 
         static async Task SetDays(int days)
         {
@@ -59,7 +68,7 @@ namespace RalraVan.Gestion.Tests
             await Phone.Type(await Phone.Find<Entry>(e => e.Placeholder == "25"), days.ToString());
             await Phone.OnMainThread(() => ((IMenuItemController)config.ToolbarItems[0]).Activate());
             await Phone.WaitUntil(() => UserDialogs.Instance.Shown.Any(d => d.Message == "Configuración guardada correctamente"));
-            await Back();
+            await AppSession.Back();
             await AppSession.Shown<HomeView>();
         }
 
@@ -111,7 +120,7 @@ namespace RalraVan.Gestion.Tests
 
             await Filter("mostrador");
             Assert.Equal(new[] { $"TICKETS M {ticket.IdNovedad} | PENDIENTE | {ticket.FechaNovedad:dd/MM/yyyy HH:mm} | Hardware | Ana Pérez | La impresora del mostrador no enciende" }, await AppSession.Rows());
-            await Back();
+            await AppSession.Back();
             await AppSession.Shown<HomeView>();
             await AppSession.Open<TicketRequestView>("Nuevo ticket");
             Assert.Equal("Ana Pérez", (await Phone.Find<Entry>()).Text);
@@ -139,7 +148,7 @@ namespace RalraVan.Gestion.Tests
             await Phone.Type(await Phone.Find<Entry>(), "Ana Pérez");
             await Tap("ic_camera");
             UserDialogs.Instance.ConfirmAnswers.Enqueue(false);
-            await Back();
+            await AppSession.Back();
             await Phone.WaitSettled();
             Assert.Equal("¿Desea descartar su ticket?", UserDialogs.Instance.Shown.Last().Message);
             await AppSession.Shown<TicketRequestView>();
@@ -157,11 +166,11 @@ namespace RalraVan.Gestion.Tests
             await using var session = await Start();
             await AppSession.Open<MyTicketsView>("Mis tickets");
             Assert.Equal(new[] { "1002", "1001" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
-            await Back();
+            await AppSession.Back();
             await SetDays(5000);
             await AppSession.Open<MyTicketsView>("Mis tickets");
             Assert.Equal(new[] { "1002", "1001", "950" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
-            await Back();
+            await AppSession.Back();
             try
             {
                 DeviceStandIn.NetworkAccess = NetworkAccess.None;
@@ -176,7 +185,7 @@ namespace RalraVan.Gestion.Tests
             await Phone.Tap(await Phone.FindText("Cambio de impresora fiscal"));
             await AppSession.Shown<TicketDetailsView>();
             // The same row opens again.
-            await Back();
+            await AppSession.Back();
             await AppSession.Shown<MyTicketsView>();
             await Phone.Tap(await Phone.FindText("Cambio de impresora fiscal"));
             await AppSession.Shown<TicketDetailsView>();
@@ -203,10 +212,7 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Pick("Seleccione un estado", "EN CURSO");
             Assert.Equal("1002", await Shown());
             await AppSession.Pick("Seleccione un estado", "TODOS");
-            var dates = await Phone.OnMainThread(() => Phone.Elements().OfType<DatePicker>().ToList());
-            await Phone.OnMainThread(() => { dates[0].Date = new DateTime(2024, 5, 1); dates[1].Date = new DateTime(2024, 5, 10); });
-            await Phone.Tap(await Phone.Find<CheckBox>());
-            await Phone.WaitSettled();
+            await FilterDates(new DateTime(2024, 5, 1), new DateTime(2024, 5, 10));
             Assert.Equal("1001", await Shown());
             await Tap("ic_clear_filter");
             Assert.Equal("1002,1001,950", await Shown());
@@ -218,16 +224,12 @@ namespace RalraVan.Gestion.Tests
             await using var session = await Start();
             await AppSession.Open<MyPendingsView>("Mis pendientes");
             Assert.Equal(new[] { "2001" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
-            await Back();
+            await AppSession.Back();
             await SetDays(5000);
             await AppSession.Open<MyPendingsView>("Mis pendientes");
             await Tap("ic_filter");
             // The date range takes whole days: its last day keeps pending 2001 of 01/06/2024 08:00.
-            var dates = await Phone.OnMainThread(() => Phone.Elements().OfType<DatePicker>().ToList());
-            await Phone.OnMainThread(() => { dates[0].Date = new DateTime(2024, 5, 1); dates[1].Date = new DateTime(2024, 6, 1); });
-            var dateFilter = await Phone.Find<CheckBox>();
-            await Phone.Tap(dateFilter);
-            await Phone.WaitSettled();
+            var dateFilter = await FilterDates(new DateTime(2024, 5, 1), new DateTime(2024, 6, 1));
             Assert.Equal(new[] { "2001" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Phone.Tap(dateFilter);
             await AppSession.Pick("Seleccione un estado", "REALIZADO");
@@ -237,7 +239,7 @@ namespace RalraVan.Gestion.Tests
             Assert.Equal(new[] { "2001", "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await Phone.Tap(await Phone.FindText("Capacitación módulo de stock"));
             await AppSession.Shown<PendingDetailsView>();
-            await Back();
+            await AppSession.Back();
             await AppSession.Shown<MyPendingsView>();
             await Phone.Tap(await Phone.FindText("Capacitación módulo de stock"));
             await AppSession.Shown<PendingDetailsView>();
