@@ -97,6 +97,8 @@ namespace RalraVan.Gestion.Tests
             {
                 DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
             }
+
+            await ClosesItsLoadingWhenTheServerFails<CurrentAccountView>(session, "Cuenta corriente");
         }
 
         [Fact]
@@ -165,9 +167,10 @@ namespace RalraVan.Gestion.Tests
             await TapIcon("ic_filter");
             await Pick("Fuera de libro");
             Assert.Empty(await Rows());
-            await Pick("En libro");
             await Phone.Tap(await Phone.Find<CheckBox>());
             await PickDates(new DateTime(2024, 3, 1), new DateTime(2024, 4, 30));
+            Assert.Empty(await Rows());
+            await Pick("En libro");
             Assert.Equal(new[] { "-3,200.00", "1,600.00" }, (await Rows()).Select(r => r.Split(" | ").Last()));
             await TapIcon("ic_clear_filter");
             Assert.Equal(due, await Rows());
@@ -175,6 +178,17 @@ namespace RalraVan.Gestion.Tests
             await TapRow("FACTURA A 0001-00001301");
             Assert.Contains("~ Descarga completa: Su archivo se descargó correctamente", await DownloadPdf());
             Assert.True(File.Exists(Path.Combine(session.Device, "Northwind/Gestion/PDFs/FC_A_0001-00001301.pdf")));
+
+            await ClosesItsLoadingWhenTheServerFails<OpenVouchersView>(session, "Comprobantes pendientes");
+        }
+
+        /// <summary>With the server gone, the page opens again and its loading dialog does not stay up.</summary>
+        static async Task ClosesItsLoadingWhenTheServerFails<TView>(AppSession session, string homeItem) where TView : Page
+        {
+            await session.Backend.StopAsync();
+            await TapIcon("ic_back");
+            await Open<TView>(session, homeItem);
+            Assert.False(Acr.UserDialogs.UserDialogs.Instance.IsLoading);
         }
     }
 }

@@ -124,6 +124,13 @@ namespace RalraVan.Gestion.Tests
             await Phone.OnMainThread(() => { pickers[0].SelectedIndex = 2; pickers[1].SelectedIndex = 2; });
             await Phone.WaitSettled();
             Assert.Equal(new[] { "DEF-300" }, await Codes());
+            // Words that match nothing leave the list empty, whatever the work item and stock.
+            await Phone.Type(await Phone.Find<Entry>(), "nada coincide");
+            await Phone.WaitSettled();
+            Assert.Empty(await Codes());
+            await Phone.Type(await Phone.Find<Entry>(), "");
+            await Phone.WaitSettled();
+            Assert.Equal(new[] { "DEF-300" }, await Codes());
 
             await Tap("DEF-300");
             string detail = await Screen();
@@ -197,8 +204,15 @@ namespace RalraVan.Gestion.Tests
             Assert.Contains("! Alert: RalraVan Gestión: No agregó ningún producto", await Screen());
 
             await Tab("PRODUCTOS");
+            // Quick taps on three rows, none waiting for the one before: each row's amount is kept.
             foreach (var code in new[] { "ACE-1040", "BEN-500", "CAB-012" })
-                await Step(code, "+");
+                await Phone.Tap(await InRow(code, "+"));
+            await Eventually(async () => await Trolley() == "ACE-1040 x1, BEN-500 x1, CAB-012 x1");
+            await TapIcon("ic_filter");
+            await Phone.Type(await Phone.Find<Entry>(), "nada coincide");
+            await Phone.WaitSettled();
+            Assert.False(await Phone.OnMainThread(() => Phone.Elements().OfType<Label>().Any(l => l.BindingContext is OrderProductItemViewModel)));
+            await TapIcon("ic_filter");
             await Phone.Type(await Phone.Find<Entry>(), "cabo");
             await Tab("CARRITO");
             Assert.Contains("* BEN-500 | Bengala de mano roja | Cantidad: 1 x $ 4300 | $ 4300\n  * CAB-012", await Screen());
@@ -286,6 +300,22 @@ namespace RalraVan.Gestion.Tests
             Assert.Equal(1, await Sql<int>("select count(*) from [Order] where Remark = 'Editado' and OrderProductsBlobbed like '%\"CAB-012\",\"Amount\":3.0,\"Price\":15300.0%' and OrderProductsBlobbed not like '%BEN-500%'"));
             await TapIcon("ic_back");
             await AppSession.Shown<HomeView>();
+
+            // A product that a later sync took out of the catalogue stays in the order that holds it.
+            lock (session.Store)
+                session.Store.Products.RemoveAll(p => p.ProductId == "CAB-012");
+            await ShellTests.OpenMenu("Sincronizar");
+            await AppSession.Shown<HomeView>();
+            await AppSession.Open<OrdersListView>("Mis pedidos");
+            await Tap(await OrderRow("Editado"));
+            await AppSession.Shown<OrdersProductsView>();
+            await Phone.WaitUntil(() => (Phone.ShownPages()[0].Parent.BindingContext as BaseViewModel)?.LoadTask?.Task.IsCompleted == true);
+            await InRow("FIL-220", "0");
+            await Tab("RESUMEN");
+            await Tap("GUARDAR");
+            await AppSession.Shown<OrdersListView>();
+            Assert.Contains("! Alert: RalraVan Gestión: Pedido guardado con éxito", await Screen());
+            Assert.Equal(1, await Sql<int>("select count(*) from [Order] where OrderProductsBlobbed like '%\"CAB-012\",\"Amount\":3.0%'"));
         }
 
         [Fact]
@@ -336,6 +366,9 @@ namespace RalraVan.Gestion.Tests
             await Phone.OnMainThread(() => state.SelectedIndex = 2);
             await Phone.WaitSettled();
             Assert.Equal("", await Rows());
+            await Tap(await Phone.Find<CheckBox>());
+            Assert.Equal("", await Rows());
+            await Tap(await Phone.Find<CheckBox>());
             await Phone.OnMainThread(() => state.SelectedIndex = 1);
             await Phone.WaitSettled();
             Assert.Equal("Dos Uno", await Rows());

@@ -72,6 +72,18 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<HomeView>();
         }
 
+        /// <summary>From a details page: with the server gone, the list opens again and its loading dialog does not stay up.</summary>
+        static async Task ReopensWithTheServerGone<TView>(AppSession session, string homeItem) where TView : Page
+        {
+            await session.Backend.StopAsync();
+            await AppSession.Back();
+            await AppSession.Shown<TView>();
+            await AppSession.Back();
+            await AppSession.Shown<HomeView>();
+            await AppSession.Open<TView>(homeItem);
+            Assert.False(UserDialogs.Instance.IsLoading);
+        }
+
         [Fact]
         public async Task NewTicketIsCheckedInOrderThenPostedWithItsPhotosAndVideo()
         {
@@ -191,6 +203,8 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<TicketDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));
             Assert.Contains("TICKETS M 950\nFINALIZADO\n01/08/2022 10:00\nHardware\nMartín Ruiz\nDescripción\nCambio de impresora fiscal\nDetalle\nSe reemplazó el equipo.", text.Replace("\r", ""));
+        
+            await ReopensWithTheServerGone<MyTicketsView>(session, "Mis tickets");
         }
 
         [Fact]
@@ -204,6 +218,10 @@ namespace RalraVan.Gestion.Tests
 
             await Filter("FACTURA esperando");
             Assert.Equal("1001", await Shown());
+            await Filter("nada coincide");
+            await AppSession.Pick("Seleccione una categoría", "Hardware");
+            Assert.Equal("", await Shown());
+            await AppSession.Pick("Seleccione una categoría", "TODOS");
             await Filter("");
             Assert.Equal("1002,1001,950", await Shown());
             await AppSession.Pick("Seleccione una categoría", "Hardware");
@@ -234,9 +252,10 @@ namespace RalraVan.Gestion.Tests
             await Phone.Tap(dateFilter);
             await AppSession.Pick("Seleccione un estado", "REALIZADO");
             Assert.Equal(new[] { "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
-            await Tap("ic_clear_filter");
+            // Words that match no case leave none, whatever the state.
             await Filter("nada coincide");
-            Assert.Equal(new[] { "2001", "1980" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
+            Assert.Empty(await AppSession.Rows());
+            await Tap("ic_clear_filter");
             await Phone.Tap(await Phone.FindText("Capacitación módulo de stock"));
             await AppSession.Shown<PendingDetailsView>();
             await AppSession.Back();
@@ -245,6 +264,8 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<PendingDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));
             Assert.Contains("PENDIENTE P 2001\nA REALIZAR\n01/06/2024 08:00\nCapacitación\nMartín Ruiz\nDescripción\nCapacitación módulo de stock\nDetalle\nCoordinar fecha con el encargado.", text.Replace("\r", ""));
+        
+            await ReopensWithTheServerGone<MyPendingsView>(session, "Mis pendientes");
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -30,15 +31,18 @@ namespace RalraVan.Gestion.Core.ApiClients
         /// </summary>
         public async Task HandleHttpStatusCodeAsync(ApiException ex)
         {
-            // Parsed before the status is known. It may be null or unrelated for status codes
-            // other than 4xx.
-            var badResponse = await ex.GetContentAsAsync<Response>();
+            // Only 4xx bodies are parsed as the error shape; other statuses may carry anything,
+            // such as an HTML error page.
+            Response badResponse = null;
             bool showDefaultErrorMessage = true;
 
             // Only 4xx codes are passed to the error-code handler, and a false result means it has
             // already dealt with the error.
             if ((int) ex.StatusCode >= 400 && (int) ex.StatusCode < 500)
+            {
+                badResponse = await ex.GetContentAsAsync<Response>();
                 showDefaultErrorMessage = await errorCodesManager.HandleErrorCodesAsync(badResponse).ConfigureAwait(false);
+            }
 
             if (showDefaultErrorMessage == false)
                 return;
@@ -46,7 +50,7 @@ namespace RalraVan.Gestion.Core.ApiClients
             switch (ex.StatusCode)
             {
                 case HttpStatusCode.BadRequest:
-                    throw new BusinessException(string.Join("\n", badResponse.ErrorMessages));
+                    throw new BusinessException(string.Join("\n", badResponse?.ErrorMessages ?? new List<string>()));
                 case HttpStatusCode.Unauthorized:
                     // 401 bodies are parsed again with their own shape, UnauthorizedResponse, and
                     // wrapped so the sandbox leaves them alone.

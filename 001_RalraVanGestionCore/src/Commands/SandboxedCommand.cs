@@ -23,9 +23,10 @@ namespace RalraVan.Gestion.Core.Commands
         {
             this.onException = onException;
             // Each run replaces NotifyTask, and the woven property change lets bindings follow
-            // only the newest task. canExecute is passed through unchanged.
+            // only the newest task. canExecute is passed through unchanged. Failures go through
+            // the virtual OnException, so a subclass can change how they are handled.
             mvxCommand = new MvxCommand(() =>
-                NotifyTask = SandboxedNotifyTask.Create(task, this.onException), canExecute);
+                NotifyTask = SandboxedNotifyTask.Create(task, OnException), canExecute);
         }
 
         /// <summary>

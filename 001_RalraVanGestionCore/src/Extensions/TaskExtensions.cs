@@ -30,8 +30,8 @@ namespace RalraVan.Gestion.Core.Extensions
             }
             catch (Exception ex)
             {
-               // Compares exact types, so subclasses of these two exceptions are still reported.
-               if(ex.GetType() != typeof(NoInternetException) && ex.GetType() != typeof(OperationCanceledException))
+               // Subclasses count too, so a cancelled task (TaskCanceledException) is not reported.
+               if(!(ex is NoInternetException) && !(ex is OperationCanceledException))
                     Logger.Report(ex, "Exc. executing task", "Inside TaskExtensions");
             }
         }

@@ -46,9 +46,8 @@ namespace RalraVan.Gestion.Core.Helpers
             foreach (var product in ordersShoppingList)
             {
                 // Catalogue fields are copied from the stored product with the same code; an item
-                // whose code is not in the stored catalogue yields null here and the copy below
-                // throws.
-                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == product.ItemCode);
+                // whose code is no longer in the stored catalogue keeps their defaults.
+                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == product.ItemCode) ?? new Product();
 
                 products.Add(new Product
                 {
@@ -140,7 +139,7 @@ namespace RalraVan.Gestion.Core.Helpers
             var dbProducts = await GetProductsFromDb();
             foreach (var product in ordersShoppingList)
             {
-                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == product.ItemCode);
+                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == product.ItemCode) ?? new Product();
 
                 products.Add(new Product
                 {

@@ -15,8 +15,9 @@ namespace RalraVan.Gestion.Core.Helpers
             // not dropped.
             await connection.CreateTablesAsync(CreateFlags.AutoIncPK, typeof(SupportNoveltyCategory), typeof(SupportNoveltyState), typeof(Models.Support.SupportNovelty), typeof(Product), typeof(WorkItem), typeof(Order), typeof(OrdersList), typeof(CurrentAccount), typeof(ProductShopingItemsList)).ConfigureAwait(false);
             // SQLite turns foreign key enforcement off by default and the setting holds per
-            // connection, so it is set on every open.
-            await connection.RunInTransactionAsync(conn => conn.Execute("PRAGMA foreign_keys = ON"));
+            // connection, so it is set on every open, outside a transaction, where SQLite would
+            // ignore it.
+            await connection.ExecuteAsync("PRAGMA foreign_keys = ON");
             await UpgradeDatabaseIfNecessary(connection);
         }
 

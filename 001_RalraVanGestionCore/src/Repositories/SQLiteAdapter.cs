@@ -22,9 +22,10 @@ namespace RalraVan.Gestion.Core.Repositories
         public SQLiteAdapter(ISQLiteMigrationHelper sqliteMigrationHelper)
         {
             this.sqliteMigrationHelper = sqliteMigrationHelper;
-            // The connection is opened in the background, so Connection may still be null, or its
-            // tables not yet set up, right after the constructor returns.
-            OpenConnectionAsync().RunInSandbox();
+            // The connection is opened and its tables set up before the constructor returns, so a
+            // query made right after finds them. It runs off the caller's thread, so no await in it
+            // waits for a thread that is blocked here.
+            Task.Run(OpenConnectionAsync).Wait();
         }
 
         private async Task InitializeAsync()

@@ -628,31 +628,37 @@ namespace RalraVan.Gestion.Core.ViewModels
             // The loading dialog stays up until the load and the first filter pass have finished.
             userDialogs.ShowLoading(translatorHelper.GetString("PleaseWait"));
 
-            var allAccounts = await accountService.GetCurrentAccountsAsync();
-
-            decimal balance = 0;
-            foreach (CurrentAccount account in allAccounts)
+            try
             {
-                // Running balance: each row adds its Debit and subtracts its Assets from the
-                // previous row's balance, starting at zero, so the result depends on the order the
-                // service returns. Example: Debit 100, Assets 30 gives 70; then Debit 0, Assets 20
-                // gives 50.
-                account.Balance = balance + account.Debit - account.Assets;
-                balance = account.Balance;
-            }
+                var allAccounts = await accountService.GetCurrentAccountsAsync();
 
-            // Both collections hold the same instances, so balances written later by ApplyFilter
-            // also change the objects kept in allCurrentAccounts.
-            foreach (CurrentAccount currentAccount in allAccounts)
+                decimal balance = 0;
+                foreach (CurrentAccount account in allAccounts)
+                {
+                    // Running balance: each row adds its Debit and subtracts its Assets from the
+                    // previous row's balance, starting at zero, so the result depends on the order the
+                    // service returns. Example: Debit 100, Assets 30 gives 70; then Debit 0, Assets 20
+                    // gives 50.
+                    account.Balance = balance + account.Debit - account.Assets;
+                    balance = account.Balance;
+                }
+
+                // Both collections hold the same instances, so balances written later by ApplyFilter
+                // also change the objects kept in allCurrentAccounts.
+                foreach (CurrentAccount currentAccount in allAccounts)
+                {
+                    CurrentAccounts.Add(currentAccount);
+                    allCurrentAccounts.Add(currentAccount);
+                }
+
+                // The filter recomputes balances over the visible rows, replacing the full-list
+                // balances computed above.
+                await ApplyFilter();
+            }
+            finally
             {
-                CurrentAccounts.Add(currentAccount);
-                allCurrentAccounts.Add(currentAccount);
+                userDialogs.HideLoading();
             }
-
-            // The filter recomputes balances over the visible rows, replacing the full-list
-            // balances computed above.
-            await ApplyFilter();
-            userDialogs.HideLoading();
         }
 
         /// <summary>
@@ -738,11 +744,11 @@ namespace RalraVan.Gestion.Core.ViewModels
 
                 if (FilterDate)
                 {
-                    // When the type filter produced rows, the date filter narrows them. Otherwise
-                    // it falls back to the whole list. Only the date part is compared and both
+                    // With a type selected, the date filter narrows its rows, even none. Otherwise
+                    // it takes the whole list. Only the date part is compared and both
                     // ends are inclusive. Example: from 1 March to 3 March keeps rows on 1, 2 and
                     // 3 March at any time of day.
-                    if (fiteredCurrentAccounts.Any())
+                    if (VoucherTypeFilterSelected != null)
                         fiteredCurrentAccounts = FromDate.Date == ToDate.Date ? fiteredCurrentAccounts.Where(ca => ca.Date.Date == FromDate.Date).ToList() : fiteredCurrentAccounts.Where(ca => ca.Date.Date >= FromDate.Date && ca.Date.Date <= ToDate.Date).ToList();
                     else
                         fiteredCurrentAccounts = FromDate.Date == ToDate.Date ? CurrentAccounts.Where(ca => ca.Date.Date == FromDate.Date).ToList() : CurrentAccounts.Where(ca => ca.Date.Date >= FromDate.Date && ca.Date.Date <= ToDate.Date).ToList();

@@ -98,46 +98,51 @@ namespace RalraVan.Gestion.Core.ViewModels
             // The loading dialog stays up until the cases, categories and states are all loaded.
             userDialogs.ShowLoading(translatorHelper.GetString("PleaseWait"));
 
-            var myPendings = await supportService.GetSupportPendingsAsync();
-
-            // The loaded cases are shown newest first. allPendings keeps the list as returned by
-            // the service, and later filters sort their results again.
-            MyPendings.AddRange(myPendings.OrderByDescending(t => t.NoveltyDate));
-
-            // allPendings is the source that ApplyFilter and ClearFilter restore from. MyPendings
-            // is the collection those filters narrow.
-            allPendings = myPendings;
-
-            // Categories come from the repository, so every category is offered, even when the
-            // user has no case in it.
-            var supportCategoriesFromDb = await GetSupportCategoriesFromDb();
-
-            foreach (var category in supportCategoriesFromDb)
+            try
             {
-                SupportCategories.Add(category);
+                var myPendings = await supportService.GetSupportPendingsAsync();
+
+                // The loaded cases are shown newest first. allPendings keeps the list as returned by
+                // the service, and later filters sort their results again.
+                MyPendings.AddRange(myPendings.OrderByDescending(t => t.NoveltyDate));
+
+                // allPendings is the source that ApplyFilter and ClearFilter restore from. MyPendings
+                // is the collection those filters narrow.
+                allPendings = myPendings;
+
+                // Categories come from the repository, so every category is offered, even when the
+                // user has no case in it.
+                var supportCategoriesFromDb = await GetSupportCategoriesFromDb();
+
+                foreach (var category in supportCategoriesFromDb)
+                {
+                    SupportCategories.Add(category);
+                }
+
+                // The state filter offers only the states present in the user's own cases, one entry
+                // per state name, taken from the first case with that name. The entry's Id mirrors
+                // NoveltyStateId.
+                var supportNoveltyStates = myPendings.GroupBy(x => x.NoveltyStateName).Select(x => x.First()).Select(x => new SupportNoveltyState
+                {
+                    NoveltyStateId = x.NoveltyStateId,
+                    NoveltyStateName = x.NoveltyStateName,
+                    IdTipoNovedad = x.NoveltyTypeId,
+                    Id = x.NoveltyStateId
+                });
+
+                foreach (var state in supportNoveltyStates)
+                {
+                    SupportStates.Add(state);
+                }
+
+                // Raised after the states are added so a picker bound to SupportStates refreshes its
+                // items.
+                await RaisePropertyChanged(() => SupportStates);
             }
-
-            // The state filter offers only the states present in the user's own cases, one entry
-            // per state name, taken from the first case with that name. The entry's Id mirrors
-            // NoveltyStateId.
-            var supportNoveltyStates = myPendings.GroupBy(x => x.NoveltyStateName).Select(x => x.First()).Select(x => new SupportNoveltyState
+            finally
             {
-                NoveltyStateId = x.NoveltyStateId,
-                NoveltyStateName = x.NoveltyStateName,
-                IdTipoNovedad = x.NoveltyTypeId,
-                Id = x.NoveltyStateId
-            });
-
-            foreach (var state in supportNoveltyStates)
-            {
-                SupportStates.Add(state);
+                userDialogs.HideLoading();
             }
-
-            // Raised after the states are added so a picker bound to SupportStates refreshes its
-            // items.
-            await RaisePropertyChanged(() => SupportStates);
-
-            userDialogs.HideLoading();
         }
 
         #region CollectionProperties
@@ -422,7 +427,8 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // never stack on this one.
                 ClearPendingsFilter();
 
-                var lstPendingsFilter = new List<SupportPending>();
+                // Null until a filter step runs; a step that matched nothing leaves an empty list.
+                List<SupportPending> lstPendingsFilter = null;
 
                 if (!string.IsNullOrEmpty(DescriptionDetailFilter))
                 {
@@ -431,7 +437,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
                 if (FilterDate)
                 {
-                    if (lstPendingsFilter.Any())
+                    if (lstPendingsFilter != null)
                     {
                         // Both bounds are inclusive and compare calendar days.
                         lstPendingsFilter = lstPendingsFilter.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList();
@@ -446,7 +452,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // on the category name, not on the id.
                 if (SupportCategorySelected != null && SupportCategorySelected.NoveltyCategoryId != 0)
                 {
-                    if (lstPendingsFilter.Any())
+                    if (lstPendingsFilter != null)
                     {
                         lstPendingsFilter = lstPendingsFilter.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList();
                     }
@@ -460,7 +466,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // both sides, so "Open" and "open" match.
                 if (SupportStateSelected != null && SupportStateSelected.NoveltyStateId != 0)
                 {
-                    if (lstPendingsFilter.Any())
+                    if (lstPendingsFilter != null)
                     {
                         lstPendingsFilter = lstPendingsFilter.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList();
                     }
@@ -470,9 +476,8 @@ namespace RalraVan.Gestion.Core.ViewModels
                     }
                 }
 
-                // When nothing matches, MyPendings keeps the full list restored above rather than
-                // being emptied.
-                if (lstPendingsFilter.Count > 0)
+                // With no filter set, MyPendings keeps the full list restored above.
+                if (lstPendingsFilter != null)
                 {
                     MyPendings.Clear();
                     MyPendings.AddRange(lstPendingsFilter.OrderByDescending(ft => ft.NoveltyDate));

@@ -428,8 +428,8 @@ namespace RalraVan.Gestion.Core.ViewModels
         }
 
         /// <summary>
-        /// Loads tickets, then categories, then states while a loading dialog shows; if a call
-        /// throws, HideLoading is never reached.
+        /// Loads tickets, then categories, then states while a loading dialog shows; the dialog is
+        /// hidden even if a call throws.
         /// </summary>
         public override async Task Initialize()
         {
@@ -437,32 +437,37 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             userDialogs.ShowLoading(translatorHelper.GetString("PleaseWait"));
 
-            var supportTicketsInDb = await supportTicketsService.GetSupportTicketsAsync();
-
-            // Displayed list is sorted newest first, but allTickets keeps the service order;
-            // ClearTicketsFilter sorts again when restoring.
-            MyTickets.AddRange(supportTicketsInDb.OrderByDescending(t => t.NoveltyDate));
-            allTickets = supportTicketsInDb;
-
-            var categories = await GetSupportCategoriesFromDb();
-
-            foreach (var category in categories)
+            try
             {
-                SupportCategories.Add(category);
+                var supportTicketsInDb = await supportTicketsService.GetSupportTicketsAsync();
+
+                // Displayed list is sorted newest first, but allTickets keeps the service order;
+                // ClearTicketsFilter sorts again when restoring.
+                MyTickets.AddRange(supportTicketsInDb.OrderByDescending(t => t.NoveltyDate));
+                allTickets = supportTicketsInDb;
+
+                var categories = await GetSupportCategoriesFromDb();
+
+                foreach (var category in categories)
+                {
+                    SupportCategories.Add(category);
+                }
+
+                var states = await GetSupportNoveltyStatesFromDb();
+
+                // States are listed by name after the "All" entry, which stays first because it was
+                // added in Prepare.
+                foreach (var state in states.OrderBy(s => s.NoveltyStateName))
+                {
+                    SupportStates.Add(state);
+                }
+
+                await RaisePropertyChanged(() => SupportStates);
             }
-
-            var states = await GetSupportNoveltyStatesFromDb();
-
-            // States are listed by name after the "All" entry, which stays first because it was
-            // added in Prepare.
-            foreach (var state in states.OrderBy(s => s.NoveltyStateName))
+            finally
             {
-                SupportStates.Add(state);
+                userDialogs.HideLoading();
             }
-
-            await RaisePropertyChanged(() => SupportStates);
-
-            userDialogs.HideLoading();
         }
 
         private async Task OpenTicketDetails(SupportTicket detail)
@@ -482,9 +487,8 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         /// <summary>
         /// Filters run in order: words, category, state, date, each narrowing the previous result.
-        /// An empty intermediate list means "no filter applied yet", so a filter that matched
-        /// nothing falls back to the full list at the next stage. For example, words that match no
-        /// ticket plus category "All" show every ticket.
+        /// A null intermediate list means "no filter applied yet", so a stage starts from the full
+        /// list only then; a filter that matched nothing leaves the later stages empty.
         /// </summary>
         private async Task ApplyFilter()
         {
@@ -494,7 +498,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // last filtered view.
                 ClearTicketsFilter();
 
-                var ticketByDescription = new List<SupportTicket>();
+                List<SupportTicket> ticketByDescription = null;
 
                 if (!string.IsNullOrEmpty(DescriptionDetailFilter))
                 {
@@ -505,15 +509,15 @@ namespace RalraVan.Gestion.Core.ViewModels
                 {
                     if (SupportCategorySelected.NoveltyCategoryId == 0)
                     {
-                        // "All" category keeps the word matches, or takes the full list when there
-                        // are none.
-                        ticketByDescription = !ticketByDescription.Any() ? MyTickets.ToList() : ticketByDescription.ToList();
+                        // "All" category keeps the word matches, or takes the full list when no
+                        // words were given.
+                        ticketByDescription = ticketByDescription == null ? MyTickets.ToList() : ticketByDescription.ToList();
                     }
                     else
                     {
                         // Category is matched by name, not by id, with a case-sensitive
                         // comparison.
-                        ticketByDescription = ticketByDescription.Any() ? ticketByDescription.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList() : MyTickets.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList();
+                        ticketByDescription = ticketByDescription != null ? ticketByDescription.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList() : MyTickets.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList();
                     }
                 }
 
@@ -521,29 +525,29 @@ namespace RalraVan.Gestion.Core.ViewModels
                 {
                     if (SupportStateSelected.NoveltyStateId == 0)
                     {
-                        ticketByDescription = !ticketByDescription.Any() ? MyTickets.ToList() : ticketByDescription.ToList();
+                        ticketByDescription = ticketByDescription == null ? MyTickets.ToList() : ticketByDescription.ToList();
                     }
                     else
                     {
                         // State names are compared case-insensitively through ToLower; a ticket
                         // with a null state name would throw here.
-                        ticketByDescription = ticketByDescription.Any() ? ticketByDescription.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList() : MyTickets.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList();
+                        ticketByDescription = ticketByDescription != null ? ticketByDescription.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList() : MyTickets.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList();
                     }
                 }
 
                 if (FilterDate)
                 {
-                    // Filters the current result when a category or state was picked, even if that
-                    // result is empty; otherwise the full list. Bounds are inclusive by calendar
+                    // Filters the current result when words, a category or a state were given, even
+                    // if that result is empty; otherwise the full list. Bounds are inclusive by calendar
                     // day: from 3rd to 5th keeps tickets on the 3rd, 4th and 5th. If From is later
                     // than To, nothing matches.
-                    ticketByDescription = ticketByDescription.Any() || SupportCategorySelected != null || SupportStateSelected != null
+                    ticketByDescription = ticketByDescription != null
                         ? FromDate.Date == ToDate.Date ? ticketByDescription.Where(mt => mt.NoveltyDate.Date == FromDate.Date).ToList() : ticketByDescription.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList()
                         : FromDate.Date == ToDate.Date ? MyTickets.Where(mt => mt.NoveltyDate.Date == FromDate.Date).ToList() : MyTickets.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList();
                 }
 
                 // With no filter set at all, the list shows every ticket.
-                if (string.IsNullOrEmpty(DescriptionDetailFilter) && SupportCategorySelected == null && SupportStateSelected == null && !FilterDate)
+                if (ticketByDescription == null)
                 {
                     ticketByDescription = MyTickets.ToList();
                 }

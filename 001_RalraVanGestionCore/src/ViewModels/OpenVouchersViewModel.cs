@@ -124,30 +124,35 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             userDialogs.ShowLoading(translatorHelper.GetString("PleaseWait"));
 
-            List<CurrentAccount> currentAccounts = await accountService.GetCurrentAccountsAsync();
-
-            // Balance is cumulative over every voucher, including those with a zero fee, so the
-            // rows shown still carry totals that count hidden rows. Example: fees 100, 0, -30 give
-            // balances 100, 100, 70.
-            decimal total = 0;
-            foreach (CurrentAccount currentAccount in currentAccounts)
+            try
             {
-                currentAccount.Balance = total + currentAccount.BalanceFee;
-                total = currentAccount.Balance;
-            }
+                List<CurrentAccount> currentAccounts = await accountService.GetCurrentAccountsAsync();
 
-            // Only vouchers that move the balance are listed; allCurrentAccounts keeps this
-            // unfiltered set so each filter starts from it.
-            foreach (CurrentAccount currentAccount in currentAccounts.Where(ca => ca.BalanceFee != decimal.Zero))
+                // Balance is cumulative over every voucher, including those with a zero fee, so the
+                // rows shown still carry totals that count hidden rows. Example: fees 100, 0, -30 give
+                // balances 100, 100, 70.
+                decimal total = 0;
+                foreach (CurrentAccount currentAccount in currentAccounts)
+                {
+                    currentAccount.Balance = total + currentAccount.BalanceFee;
+                    total = currentAccount.Balance;
+                }
+
+                // Only vouchers that move the balance are listed; allCurrentAccounts keeps this
+                // unfiltered set so each filter starts from it.
+                foreach (CurrentAccount currentAccount in currentAccounts.Where(ca => ca.BalanceFee != decimal.Zero))
+                {
+                    CurrentAccounts.Add(currentAccount);
+                    allCurrentAccounts.Add(currentAccount);
+                }
+
+                // Runs the filter once at load, under the default type selected in Prepare.
+                await ApplyFilter();
+            }
+            finally
             {
-                CurrentAccounts.Add(currentAccount);
-                allCurrentAccounts.Add(currentAccount);
+                userDialogs.HideLoading();
             }
-
-            // Runs the filter once at load, under the default type selected in Prepare.
-            await ApplyFilter();
-
-            userDialogs.HideLoading();
         }
 
         #endregion
@@ -453,9 +458,9 @@ namespace RalraVan.Gestion.Core.ViewModels
 
                 if (FilterDate)
                 {
-                    // An empty type result falls back to the full list, so a type filter that
-                    // matched nothing is replaced by a date filter over all vouchers.
-                    if (filteredCurrentAccounts.Any())
+                    // With a type selected, the date range narrows its rows, so a type that matched
+                    // nothing stays empty; with none, it is taken over all vouchers.
+                    if (VoucherTypeFilterSelected != null)
                     {
                         // Only calendar dates are compared, and both ends are inclusive. If
                         // FromDate is later than ToDate, nothing matches.

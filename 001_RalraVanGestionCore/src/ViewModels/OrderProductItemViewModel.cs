@@ -278,8 +278,8 @@ namespace RalraVan.Gestion.Core.ViewModels
         }
 
         /// <summary>
-        /// Static, so one gate is shared by every row: typed amounts from different rows are
-        /// applied one at a time. Increase and decrease do not take it.
+        /// Static, so one gate is shared by every row: typed, increased and decreased amounts from
+        /// different rows are applied one at a time.
         /// </summary>
         private static SemaphoreSlim semSlimLocker = new SemaphoreSlim(1, 1);
 
@@ -316,71 +316,87 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         private async Task IncreaseItemAmount()
         {
-            var productShopingItemsListRepository = Mvx.IoCProvider.Resolve<IProductShopingItemsListRepository>();
-            var productShopingItemsList = await productShopingItemsListRepository.GetItemAsync();
-            // The quantity has no upper bound here; stock is not checked.
-            ItemAmount += 1;
-            ItemTotalPrice = ItemPrice * ItemAmount;
-
-            // Not a copy: the row's own Product is mutated and then stored in the cart list.
-            var productToAdd = product;
-            productToAdd.Amount = ItemAmount;
-
-            // With no stored cart, or a cart without a product list, the on-screen amount still
-            // changes but nothing is saved.
-            if (productShopingItemsList != null && productShopingItemsList.Products != null)
+            await semSlimLocker.WaitAsync();
+            try
             {
-                // Any existing entry with this ProductId is removed first, so the cart holds at
-                // most one entry per product after the add.
-                if (productShopingItemsList.Products.Any(p => p.ProductId == productToAdd.ProductId))
-                {
-                    var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToAdd.ProductId).FirstOrDefault();
-
-                    if (itemToRemove != null)
-                    {
-                        productShopingItemsList.Products.Remove(itemToRemove);
-                    }
-                }
-                // The entry is re-added at the end of the list, so a changed product moves to the
-                // end of the cart's order.
-                productShopingItemsList.Products.Add(productToAdd);
-                await productShopingItemsListRepository.UpdateItemAsync(productShopingItemsList);
-            }
-        }
-
-        private async Task DecreaseItemAmount()
-        {
-            var productShopingItemsListRepository = Mvx.IoCProvider.Resolve<IProductShopingItemsListRepository>();
-            var productShopingItemsList = await productShopingItemsListRepository.GetItemAsync();
-            // At zero the tap does nothing, so the amount never goes negative through this
-            // command.
-            if (ItemAmount > 0)
-            {
-                ItemAmount -= 1;
+                var productShopingItemsListRepository = Mvx.IoCProvider.Resolve<IProductShopingItemsListRepository>();
+                var productShopingItemsList = await productShopingItemsListRepository.GetItemAsync();
+                // The quantity has no upper bound here; stock is not checked.
+                ItemAmount += 1;
                 ItemTotalPrice = ItemPrice * ItemAmount;
 
-                var productToRemove = product;
-                productToRemove.Amount = ItemAmount;
+                // Not a copy: the row's own Product is mutated and then stored in the cart list.
+                var productToAdd = product;
+                productToAdd.Amount = ItemAmount;
+
+                // With no stored cart, or a cart without a product list, the on-screen amount still
+                // changes but nothing is saved.
                 if (productShopingItemsList != null && productShopingItemsList.Products != null)
                 {
-                    if (productShopingItemsList.Products.Any(p => p.ProductId == productToRemove.ProductId))
+                    // Any existing entry with this ProductId is removed first, so the cart holds at
+                    // most one entry per product after the add.
+                    if (productShopingItemsList.Products.Any(p => p.ProductId == productToAdd.ProductId))
                     {
-                        var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToRemove.ProductId).FirstOrDefault();
+                        var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToAdd.ProductId).FirstOrDefault();
 
                         if (itemToRemove != null)
                         {
                             productShopingItemsList.Products.Remove(itemToRemove);
                         }
                     }
-
-                    // When the amount reaches zero, the product is only removed and not re-added,
-                    // so the cart holds no zero-quantity entries.
-                    if (ItemAmount > 0)
-                    {
-                        productShopingItemsList.Products.Add(productToRemove);
-                    }
+                    // The entry is re-added at the end of the list, so a changed product moves to the
+                    // end of the cart's order.
+                    productShopingItemsList.Products.Add(productToAdd);
                     await productShopingItemsListRepository.UpdateItemAsync(productShopingItemsList);
                 }
+            }
+            finally
+            {
+                semSlimLocker.Release();
+            }
+        }
+
+        private async Task DecreaseItemAmount()
+        {
+            await semSlimLocker.WaitAsync();
+            try
+            {
+                var productShopingItemsListRepository = Mvx.IoCProvider.Resolve<IProductShopingItemsListRepository>();
+                var productShopingItemsList = await productShopingItemsListRepository.GetItemAsync();
+                // At zero the tap does nothing, so the amount never goes negative through this
+                // command.
+                if (ItemAmount > 0)
+                {
+                    ItemAmount -= 1;
+                    ItemTotalPrice = ItemPrice * ItemAmount;
+
+                    var productToRemove = product;
+                    productToRemove.Amount = ItemAmount;
+                    if (productShopingItemsList != null && productShopingItemsList.Products != null)
+                    {
+                        if (productShopingItemsList.Products.Any(p => p.ProductId == productToRemove.ProductId))
+                        {
+                            var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToRemove.ProductId).FirstOrDefault();
+
+                            if (itemToRemove != null)
+                            {
+                                productShopingItemsList.Products.Remove(itemToRemove);
+                            }
+                        }
+
+                        // When the amount reaches zero, the product is only removed and not re-added,
+                        // so the cart holds no zero-quantity entries.
+                        if (ItemAmount > 0)
+                        {
+                            productShopingItemsList.Products.Add(productToRemove);
+                        }
+                        await productShopingItemsListRepository.UpdateItemAsync(productShopingItemsList);
+                    }
+                }
+            }
+            finally
+            {
+                semSlimLocker.Release();
             }
         }
 

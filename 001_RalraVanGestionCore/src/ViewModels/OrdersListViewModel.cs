@@ -396,15 +396,14 @@ namespace RalraVan.Gestion.Core.ViewModels
             // after To, nothing matches.
             if (FilterDate)
             {
-                if (filtered.Any())
+                if (OrdersListStateFilterSelected != null)
                 {
                     filtered = filtered.Where(ol => ol.ItemOrerDate.Date >= FromDate.Date &&
                                                     ol.ItemOrerDate.Date <= ToDate.Date).ToList();
                 }
                 else
                 {
-                    // When the state step produced no rows, the date range is applied to every
-                    // order regardless of state.
+                    // With no state selected, the date range is applied to every order.
                     filtered = OrdersLists.Where(ol => ol.ItemOrerDate.Date >= FromDate.Date &&
                                                        ol.ItemOrerDate.Date <= ToDate.Date).ToList();
                 }

@@ -133,6 +133,9 @@ namespace RalraVan.Gestion.Core.ViewModels
                 foreach (var prd in shoppingItemsChargedOnTrolley.Products)
                 {
                     var productToChange = products.FirstOrDefault(p => p.ProductId == prd.ProductId);
+                    // A product no longer in the catalogue has no row here; it stays in the trolley.
+                    if (productToChange == null)
+                        continue;
                     productToChange.Amount = prd.Amount;
                     // SellPrice is replaced by the unit price kept in the trolley.
                     productToChange.SellPrice = prd.SellPrice;
@@ -386,7 +389,8 @@ namespace RalraVan.Gestion.Core.ViewModels
         {
             // Every run starts from the full list, so filters never stack across runs.
             ClearProductsFilter();
-            var filterItems = new List<OrderProductItemViewModel>();
+            // Null until a filter step runs; a step that matched nothing leaves an empty list.
+            List<OrderProductItemViewModel> filterItems = null;
 
             // In the basic mode only the words and the only-added toggle apply. Work item and
             // stock are used only when the extended filter is shown.
@@ -401,11 +405,11 @@ namespace RalraVan.Gestion.Core.ViewModels
                     OrderProducts.AddRange(filterItems);
                 }
 
-                // Each step narrows filterItems when it has items, and otherwise takes
+                // Each step narrows filterItems once a step has run, and otherwise takes
                 // OrderProducts as its input.
                 if (OnlyCharged)
                 {
-                    if (filterItems.Any())
+                    if (filterItems != null)
                         filterItems = filterItems.Where(fp => fp.ItemAmount > 0).ToList();
                     else
                         filterItems = OrderProducts.Where(op => op.ItemAmount > 0).ToList();
@@ -424,14 +428,14 @@ namespace RalraVan.Gestion.Core.ViewModels
                     // is not 0.
                     if (WorkItemSelected.ItemId == 0)
                     {
-                        if (filterItems.Any())
+                        if (filterItems != null)
                             filterItems = filterItems.Where(fp => fp.ItemWorkItemId != 0).ToList();
                         else
                             filterItems = OrderProducts.Where(p => p.ItemWorkItemId != 0).ToList();
                     }
                     else
                     {
-                        if (filterItems.Any())
+                        if (filterItems != null)
                             filterItems = filterItems.Where(fp => fp.ItemWorkItemId == WorkItemSelected.ItemId).ToList();
                         else
                             filterItems = OrderProducts.Where(p => p.ItemWorkItemId == WorkItemSelected.ItemId).ToList();
@@ -441,7 +445,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // The "All" stock option matches neither branch, so filterItems stays as it was.
                 if (StockOptionSelected != null)
                 {
-                    if (filterItems.Any())
+                    if (filterItems != null)
                     {
                         if (StockOptionSelected == translatorHelper.GetString("WithStock"))
                             filterItems = filterItems.Where(fp => fp.ItemStock > 0).ToList();
@@ -460,7 +464,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                     // selected.
                     if (OnlyCharged)
                     {
-                        if (filterItems.Any())
+                        if (filterItems != null)
                             filterItems = filterItems.Where(fp => fp.ItemAmount > 0).ToList();
                         else
                             filterItems = OrderProducts.Where(op => op.ItemAmount > 0).ToList();
@@ -470,7 +474,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // In the extended mode the shown list is replaced only once, after all steps have
                 // run.
                 OrderProducts.Clear();
-                OrderProducts.AddRange(filterItems);
+                OrderProducts.AddRange(filterItems ?? allOrderProducts);
             }
 
             await RaisePropertyChanged(() => OrderProducts);
@@ -534,7 +538,7 @@ namespace RalraVan.Gestion.Core.ViewModels
             if (isNew || isEdit
             )
             {
-                if (productsInDb.Products.Count > 0)
+                if (productsInDb?.Products.Count > 0)
                 {
                     var confirmDiscardOptions = new ConfirmConfig()
                         .SetMessage(translatorHelper.GetString("DidYouWantToDiscardYourOrder"))

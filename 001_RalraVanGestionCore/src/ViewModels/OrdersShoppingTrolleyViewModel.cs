@@ -270,13 +270,15 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         /// <summary>
         /// Matches on product id, so with duplicate ids only the first item is removed from the
-        /// list and from storage.
+        /// list and from storage. A message for an item already removed changes nothing.
         /// </summary>
         async Task RemoveShoppingTrolleyItem(RemoveShoppingTrolleyItemMessage itemMessage)
         {
             var savedProducts = await productShopingItemsListRepository.GetItemAsync();
 
             var removedProduct = ShoppingTrolleyOrders.FirstOrDefault(i => i.ItemCode == itemMessage.Product.ProductId);
+            if (removedProduct == null)
+                return;
             var removedProductForSaving = savedProducts.Products.FirstOrDefault(p => p.ProductId == itemMessage.Product.ProductId);
 
             // The total is reduced by the removed item's own price rather than summed again.
@@ -300,8 +302,8 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             if (IsNew || IsEdit)
             {
-                // No prompt when the trolley is empty, as there is nothing to lose.
-                if (savedProducts.Products.Count > 0)
+                // No prompt when no trolley is stored or it is empty, as there is nothing to lose.
+                if (savedProducts?.Products.Count > 0)
                 {
                     var confirmConfig = new ConfirmConfig()
                                     .SetMessage(translatorHelper.GetString("DidYouWantToDiscardYourOrder"))

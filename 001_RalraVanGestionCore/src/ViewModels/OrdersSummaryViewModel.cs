@@ -312,17 +312,27 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             userDialogs.ShowLoading(translatorHelper.GetString("PleaseWait"));
             // The flag marks a save in progress so the root view model does not also save the same
-            // products; it is cleared at the end of this method.
+            // products; it is cleared at the end of this method, or when the save fails.
             appSettings.ProductsAreBeingSaved = true;
 
-            // Editing updates the order chosen in the list; any other mode stores a new order.
-            if (IsEdit)
+            // Editing updates the order chosen in the list; any other mode stores a new order. A
+            // failed save hides the loading and clears the flag before the error goes on.
+            try
             {
-                await ordersHelper.EditOrder(shoppingTrolleyOrders, ordersListItemViewModel, TotalPrice, OrderRemarks);
+                if (IsEdit)
+                {
+                    await ordersHelper.EditOrder(shoppingTrolleyOrders, ordersListItemViewModel, TotalPrice, OrderRemarks);
+                }
+                else
+                {
+                    await ordersHelper.SaveOrders(shoppingTrolleyOrders, TotalPrice, OrderRemarks);
+                }
             }
-            else
+            catch
             {
-                await ordersHelper.SaveOrders(shoppingTrolleyOrders, TotalPrice, OrderRemarks);
+                userDialogs.HideLoading();
+                appSettings.ProductsAreBeingSaved = false;
+                throw;
             }
 
             userDialogs.HideLoading();
@@ -349,7 +359,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             if (IsNew || IsEdit)
             {
-                if (savedProducts.Products.Count > 0)
+                if (savedProducts?.Products.Count > 0)
                 {
                     var confirmConfig = new ConfirmConfig()
                                     .SetMessage(translatorHelper.GetString("DidYouWantToDiscardYourOrder"))

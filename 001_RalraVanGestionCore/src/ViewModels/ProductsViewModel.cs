@@ -226,7 +226,7 @@ namespace RalraVan.Gestion.Core.ViewModels
             // this reset.
             ClearProductsFilter();
 
-            var listFiltered = new List<Product>();
+            List<Product> listFiltered = null;
             if (!FilterExtended)
             {
                 // In the simple filter, empty text leaves the full list that ClearProductsFilter
@@ -246,15 +246,15 @@ namespace RalraVan.Gestion.Core.ViewModels
                     listFiltered = MultiWordFilter(CodeDescriptionFilter);
                 }
 
-                // In the extended filter, an empty listFiltered means no earlier step narrowed
-                // anything, so each step then starts from the full Products list instead.
+                // In the extended filter, a null listFiltered means no earlier step ran, so each
+                // step then starts from the full Products list instead; an empty one stays empty.
                 if (WorkItemSelected != null)
                 {
                     // ItemId 0 is the "All" entry added in Prepare. Choosing it keeps every
                     // product that has any work item and drops those whose WorkItemId is 0.
                     if (WorkItemSelected.ItemId == 0)
                     {
-                        if (listFiltered.Any())
+                        if (listFiltered != null)
                         {
                             listFiltered = listFiltered.Where(fp => fp.WorkItemId != 0).ToList();
                         }
@@ -265,7 +265,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                     }
                     else
                     {
-                        if (listFiltered.Any())
+                        if (listFiltered != null)
                         {
                             listFiltered = listFiltered.Where(fp => fp.WorkItemId == WorkItemSelected.ItemId).ToList();
                         }
@@ -281,7 +281,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // unchanged.
                 if (StockOptionSelected != null)
                 {
-                    if (listFiltered.Any())
+                    if (listFiltered != null)
                     {
                         if (StockOptionSelected == translatorHelper.GetString("WithStock"))
                         {
@@ -307,7 +307,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 }
 
                 Products.Clear();
-                Products.AddRange(listFiltered);
+                Products.AddRange(listFiltered ?? allProducts);
             }
 
             await RaisePropertyChanged(() => Products);

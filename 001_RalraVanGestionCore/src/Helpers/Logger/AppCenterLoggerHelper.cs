@@ -42,7 +42,7 @@ namespace RalraVan.Gestion.Core.Helpers.Logger
 
         /// <summary>
         /// Keyed by UTC time-of-day timestamp. Two entries added within the same microsecond, or at
-        /// the same time on different days, collide, and Add throws on a duplicate key.
+        /// the same time on different days, collide, and the later one replaces the earlier.
         /// </summary>
         private readonly Dictionary<string, string> breadcrumbs = new Dictionary<string, string>();
         /// <summary>
@@ -72,7 +72,7 @@ namespace RalraVan.Gestion.Core.Helpers.Logger
             // breadcrumbs.
             Dictionary<string, string> crashBreadcrumbs = new Dictionary<string, string>(breadcrumbs);
             foreach(KeyValuePair<string, string> kpv in extraData)
-                crashBreadcrumbs.Add(GetTimeStamp(), FormatKeyValue(kpv.Key, kpv.Value));
+                crashBreadcrumbs[GetTimeStamp()] = FormatKeyValue(kpv.Key, kpv.Value);
             Crashes.TrackError(GenerateAggregateExceptionForAppCenter(ex, crashBreadcrumbs), GetProperties());
         }
 
@@ -90,17 +90,17 @@ namespace RalraVan.Gestion.Core.Helpers.Logger
 
         public void Track(string message, IDictionary<string, string> data = null)
         {
-            breadcrumbs.Add(GetTimeStamp(), message);
+            breadcrumbs[GetTimeStamp()] = message;
             if (data is null) return;
 
             foreach (KeyValuePair<string, string> kpv in data)
-                breadcrumbs.Add(GetTimeStamp(), FormatKeyValue(kpv.Key, kpv.Value));
+                breadcrumbs[GetTimeStamp()] = FormatKeyValue(kpv.Key, kpv.Value);
         }
 
         public void Track(string message, string key, string value)
         {
-            breadcrumbs.Add(GetTimeStamp(), message);
-            breadcrumbs.Add(GetTimeStamp(), FormatKeyValue(key, value));
+            breadcrumbs[GetTimeStamp()] = message;
+            breadcrumbs[GetTimeStamp()] = FormatKeyValue(key, value);
         }
 
         private IDictionary<string, string> GetProperties()

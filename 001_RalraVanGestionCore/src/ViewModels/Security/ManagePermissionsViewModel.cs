@@ -192,16 +192,21 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
         public override async Task Initialize()
         {
             await base.Initialize();
-            // The overlay is hidden only on success; an exception from the service leaves it
-            // shown.
+            // The overlay is hidden when the load ends, whether it succeeded or threw.
             userDialogs.ShowLoading(Resources.Strings.PleaseWait);
 
-            // The list is fetched without any user argument, so it does not depend on AccountUser.
-            var permissionList = await securityService.GetUserPermissionsAsync();
+            try
+            {
+                // The list is fetched without any user argument, so it does not depend on AccountUser.
+                var permissionList = await securityService.GetUserPermissionsAsync();
 
-            // Appends, so calling Initialize twice would list each permission twice.
-            UserPermissions.AddRange(permissionList);
-            userDialogs.HideLoading();
+                // Appends, so calling Initialize twice would list each permission twice.
+                UserPermissions.AddRange(permissionList);
+            }
+            finally
+            {
+                userDialogs.HideLoading();
+            }
         }
 
         /// <summary>

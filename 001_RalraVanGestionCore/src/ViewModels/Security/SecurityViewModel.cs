@@ -200,11 +200,17 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
             await base.Initialize();
             userDialogs.ShowLoading(Strings.PleaseWait);
 
-            // Must be assigned before ApplyFilter runs, which always reads this list.
-            unfilteredAccountUserCollection = await securityService.GetAccountUsersAsync();
+            try
+            {
+                // Must be assigned before ApplyFilter runs, which always reads this list.
+                unfilteredAccountUserCollection = await securityService.GetAccountUsersAsync();
 
-            AccountUsers.AddRange(unfilteredAccountUserCollection);
-            userDialogs.HideLoading();
+                AccountUsers.AddRange(unfilteredAccountUserCollection);
+            }
+            finally
+            {
+                userDialogs.HideLoading();
+            }
         }
 
         private async Task ApplyFilter()
