@@ -87,7 +87,7 @@ namespace RalraVan.Gestion.Tests
         }
 
         [Fact]
-        public async Task NewTurnoWithoutCalendarsAlertsAndCloses()
+        public async Task NewTurnoWithoutCalendarsAlertsAndClosesAndWithoutServerHidesItsLoading()
         {
             await using var session = await Start();
             session.Store.Calendarios.ForEach(c => c.Habilitado = false);
@@ -95,6 +95,9 @@ namespace RalraVan.Gestion.Tests
             await Phone.WaitSettled();
             Assert.Equal("No hay calendarios disponibles", AppSession.LastAlert);
             Assert.IsType<HomeView>(await Phone.OnMainThread(() => Phone.ShownPages().Single()));
+            await session.Backend.StopAsync();
+            await AppSession.Navigate<NuevoTurnoViewModel>();
+            Assert.False(UserDialogs.Instance.IsLoading);
         }
 
         /// <summary>Opens the boat launch flow and holds Viento Norte at 10:00 in three days.</summary>

@@ -102,8 +102,14 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 // The timer is stopped before the cancel call, so it cannot raise an expiry alert
                 // while the hold is being released.
                 _cancelTimer = true;
-                await turnosService.CancelarReservaTemporal(Turno.TurnoId);
-                userDialogs.HideLoading();
+                try
+                {
+                    await turnosService.CancelarReservaTemporal(Turno.TurnoId);
+                }
+                finally
+                {
+                    userDialogs.HideLoading();
+                }
                 await navigationService.Close(this);
             }
         }
@@ -157,10 +163,11 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
 
         public override void Prepare(Turno parameter)
         {
-            // Close does not end the method, so a null parameter still reaches the lines below.
+            // Close does not end the method, so the return keeps a null parameter from being read below.
             if (parameter == null)
             {
                 navigationService.Close(this);
+                return;
             }
 
             Turno = parameter;

@@ -172,12 +172,14 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
 
         /// <summary>
         /// async void: when the date and boat change close together, two loads can finish in either
-        /// order. Both add to the same cleared list.
+        /// order. Only a load whose date and boat are still the chosen ones adds to the cleared list.
         /// </summary>
         private async void ActualizarHorariosDisponibles()
         {
             HorariosDisponibles.Clear();
-            var _ = Fecha;
+            Horario = null;
+            var fecha = Fecha;
+            var embarcacion = Embarcacion;
             // The list is cleared first, so choosing no boat leaves no slots shown.
             if (Embarcacion == null) return;
 
@@ -186,7 +188,8 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 InfoCalendario = await turnosService.ObtenerInfoCalendario(Embarcacion.EmbarcacionId, Fecha,
                     TipoCalendario);
-                HorariosDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
+                if (fecha == Fecha && embarcacion == Embarcacion)
+                    HorariosDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
                 userDialogs.HideLoading();
             }
             catch (NoInternetException)

@@ -210,6 +210,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             if (!Enum.IsDefined(typeof(TipoCalendarioEnum), TipoCalendario)) return;
             HorariosDesdeDisponibles.Clear();
             HorariosHastaDisponibles.Clear();
+            HorarioDesde = null;
 
             var fecha = Fecha;
             userDialogs.ShowLoading(Strings.PleaseWait);
@@ -242,6 +243,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         void ActualizarHorariosHastaDisponibles()
         {
             HorariosHastaDisponibles.Clear();
+            HorarioHasta = null;
             if (!HorarioDesde.HasValue)
             {
                 return;

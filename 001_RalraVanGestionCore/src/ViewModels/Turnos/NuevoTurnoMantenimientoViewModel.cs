@@ -250,6 +250,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             if (!Enum.IsDefined(typeof(TipoCalendarioEnum), TipoCalendario)) return;
             HorariosDesdeDisponibles.Clear();
             HorariosHastaDisponibles.Clear();
+            HorarioDesde = null;
 
             var fecha = Fecha;
             // Both time lists have already been cleared, so deselecting a boat leaves them empty.
@@ -265,9 +266,10 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 // specific boat.
                 InfoCalendario = await turnosService.ObtenerInfoCalendario(Embarcacion.EmbarcacionId, Fecha, TipoCalendario);
                 HorariosDesdeDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
-                // The service types are replaced on each fetch. The selected TipoServicio is not
-                // reset and may no longer be in the list.
+                // The service types are replaced on each fetch, and the selected TipoServicio is
+                // reset with them, as it may no longer be in the list.
                 TiposServicios.Clear();
+                TipoServicio = null;
                 TiposServicios.AddRange(InfoCalendario.TipoServicios);
 
                 userDialogs.HideLoading();
@@ -293,6 +295,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         void ActualizarHorariosHastaDisponibles()
         {
             HorariosHastaDisponibles.Clear();
+            HorarioHasta = null;
             if (!HorarioDesde.HasValue)
             {
                 return;

@@ -71,23 +71,29 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         {
             await base.Initialize();
             userDialogs.ShowLoading(Strings.PleaseWait);
-            // No try/catch here, so a failure in the service call leaves the loading dialog
-            // showing.
-            List<CalendarioEstado> calendariosHabilitados = await turnosService.ObtenerCalendariosHabilitados();
-            // Close is awaited but there is no return. The loop then does nothing on an empty
-            // list, and HideLoading runs a second time.
-            if (calendariosHabilitados.Count == 0)
+            // No catch here, so a failure in the service call ends Initialize, but the finally
+            // still hides the loading dialog.
+            try
+            {
+                List<CalendarioEstado> calendariosHabilitados = await turnosService.ObtenerCalendariosHabilitados();
+                // Close is awaited but there is no return. The loop then does nothing on an empty
+                // list, and HideLoading runs a second time.
+                if (calendariosHabilitados.Count == 0)
+                {
+                    userDialogs.HideLoading();
+                    await userDialogs.AlertAsync("No hay calendarios disponibles");
+                    await navigationService.Close(this);
+                }
+                foreach (var calendario in calendariosHabilitados)
+                {
+                    TiposCalendario.Add(calendario.TipoCalendario);
+
+                }
+            }
+            finally
             {
                 userDialogs.HideLoading();
-                await userDialogs.AlertAsync("No hay calendarios disponibles");
-                await navigationService.Close(this);
             }
-            foreach (var calendario in calendariosHabilitados)
-            {
-                TiposCalendario.Add(calendario.TipoCalendario);
-
-            }
-            userDialogs.HideLoading();
         }
 
         private async Task Selected(TipoCalendarioEnum arg)
