@@ -178,6 +178,11 @@ namespace RalraVan.Gestion.Tests
             await TapIcon("ic_multiselect");
             Assert.Contains("! Alert: RalraVan Gestión: No puede editar porque al menos un ítem no tiene precio", await Screen());
             Assert.DoesNotContain("Editar cantidad de productos", await Screen());
+            await TapIcon("ic_multiselect");
+            await Tap("CHA-001");
+            await TapIcon("ic_multiselect");
+            Assert.Contains("Editar cantidad de productos", await Screen());
+            await TapIcon("ic_close");
 
             await Tap("Mostrar solo cargados");
             Assert.DoesNotContain("DEF-300", await Screen());

@@ -20,8 +20,8 @@ namespace RalraVan.Gestion.UI.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int i = value.ToString().IndexOf("$");
-            return value.ToString().Remove(i, $"{price}".Length);
+            // Convert writes the number in the current culture after "$ ", so it is read back the same way.
+            return float.Parse(value.ToString().Replace("$", string.Empty));
         }
 
         /// <summary>

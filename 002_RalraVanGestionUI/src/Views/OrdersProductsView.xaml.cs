@@ -830,6 +830,7 @@ namespace RalraVan.Gestion.UI.Views
                     var userDialogs = Mvx.IoCProvider.Resolve<IUserDialogs>();
                     // The group is rebuilt from the view model's IsSelected flags at confirm time,
                     // not from the collection's SelectedItems.
+                    selectedProducts.Clear();
                     for (var i = 0; i < ViewModel.OrderProducts.Count; i++)
                     {
                         if (ViewModel.OrderProducts[i].IsSelected)
