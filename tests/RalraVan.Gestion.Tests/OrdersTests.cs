@@ -79,6 +79,12 @@ namespace RalraVan.Gestion.Tests
         static async Task NewOrder()
         {
             await Tap("Nuevo pedido");
+            await OrderFlowLoaded();
+        }
+
+        /// <summary>Waits for the order flow's products tab and the flow's load.</summary>
+        static async Task OrderFlowLoaded()
+        {
             await AppSession.Shown<OrdersProductsView>();
             await Phone.WaitUntil(() => (Phone.ShownPages()[0].Parent.BindingContext as BaseViewModel)?.LoadTask?.Task.IsCompleted == true);
         }
@@ -313,8 +319,7 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<HomeView>();
             await AppSession.Open<OrdersListView>("Mis pedidos");
             await Tap(await OrderRow("Editado"));
-            await AppSession.Shown<OrdersProductsView>();
-            await Phone.WaitUntil(() => (Phone.ShownPages()[0].Parent.BindingContext as BaseViewModel)?.LoadTask?.Task.IsCompleted == true);
+            await OrderFlowLoaded();
             await InRow("FIL-220", "0");
             await Tab("RESUMEN");
             await Tap("GUARDAR");
