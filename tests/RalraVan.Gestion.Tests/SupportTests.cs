@@ -203,7 +203,7 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<TicketDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));
             Assert.Contains("TICKETS M 950\nFINALIZADO\n01/08/2022 10:00\nHardware\nMartín Ruiz\nDescripción\nCambio de impresora fiscal\nDetalle\nSe reemplazó el equipo.", text.Replace("\r", ""));
-        
+
             await ReopensWithTheServerGone<MyTicketsView>(session, "Mis tickets");
         }
 
@@ -264,7 +264,7 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Shown<PendingDetailsView>();
             var text = await Phone.OnMainThread(() => Phone.Screen(false));
             Assert.Contains("PENDIENTE P 2001\nA REALIZAR\n01/06/2024 08:00\nCapacitación\nMartín Ruiz\nDescripción\nCapacitación módulo de stock\nDetalle\nCoordinar fecha con el encargado.", text.Replace("\r", ""));
-        
+
             await ReopensWithTheServerGone<MyPendingsView>(session, "Mis pendientes");
         }
     }
