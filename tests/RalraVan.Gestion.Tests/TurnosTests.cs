@@ -175,6 +175,21 @@ namespace RalraVan.Gestion.Tests
             await Phone.WaitSettled();
             Assert.Equal("Desea cancelar su reserva?", UserDialogs.Instance.Shown.Last(d => d.Kind == DialogKind.Confirm).Message);
             Assert.NotNull(Stored(session, TipoCalendarioEnum.BOTADO));
+            DeviceStandIn.NetworkAccess = NetworkAccess.None;
+            try
+            {
+                await Back();
+                await Phone.WaitSettled();
+            }
+            finally
+            {
+                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
+            }
+            Assert.Equal("Sin conexión, intente nuevamente más tarde", AppSession.LastAlert);
+            Assert.False(UserDialogs.Instance.IsLoading);
+            var countdown = await Phone.Find<Label>(l => Phone.TextOf(l)?.StartsWith("Tiempo restante") == true);
+            string left = Phone.TextOf(countdown);
+            await Phone.WaitUntil(() => Phone.TextOf(countdown) != left, 3);
             await Back();
             await AppSession.Shown<NuevoTurnoFechaHoraView>();
             Assert.Null(Stored(session, TipoCalendarioEnum.BOTADO));

@@ -725,7 +725,8 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // filtered result.
                 ClearCurrentAccountFilter();
 
-                var fiteredCurrentAccounts = new List<CurrentAccount>();
+                // With no type selected, every row stays.
+                var fiteredCurrentAccounts = CurrentAccounts.ToList();
 
                 if (VoucherTypeFilterSelected != null)
                 {

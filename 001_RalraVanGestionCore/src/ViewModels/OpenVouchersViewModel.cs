@@ -430,10 +430,9 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // Restores the full list first, so filters never stack on an already filtered
                 // list.
                 ClearOpenVouchersFilter();
-                List<CurrentAccount> filteredCurrentAccounts = new List<CurrentAccount>();
+                List<CurrentAccount> filteredCurrentAccounts = CurrentAccounts.ToList();
 
-                // With no type selected, the list stays empty unless the date filter below fills
-                // it from the full list.
+                // With no type selected, every voucher stays.
                 if (VoucherTypeFilterSelected != null)
                 {
                     if (VoucherTypeFilterSelected == translatorHelper.GetString("VoucherGetAll"))

@@ -28,6 +28,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         private Destino _destino;
         private DateTime _fechaRegreso;
         private bool _cancelTimer;
+        private bool _timerActivo;
 
         public string Title => "Nuevo Turno";
 
@@ -105,6 +106,18 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 try
                 {
                     await turnosService.CancelarReservaTemporal(Turno.TurnoId);
+                }
+                catch
+                {
+                    // The hold is still held, so its countdown goes on; a timer that stopped in the
+                    // meantime starts again.
+                    _cancelTimer = false;
+                    if (!_timerActivo)
+                    {
+                        _timerActivo = true;
+                        Device.StartTimer(TimeSpan.FromSeconds(1), ControlarReservaTemporal);
+                    }
+                    throw;
                 }
                 finally
                 {
@@ -194,6 +207,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 // The timer starts only after the data loaded. On either error path no countdown
                 // runs.
                 _cancelTimer = false;
+                _timerActivo = true;
                 Device.StartTimer(TimeSpan.FromSeconds(1), ControlarReservaTemporal);
             }
             catch (NoInternetException)
@@ -215,7 +229,11 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         /// </summary>
         private bool ControlarReservaTemporal()
         {
-            if (_cancelTimer) return false;
+            if (_cancelTimer)
+            {
+                _timerActivo = false;
+                return false;
+            }
 
             // This assumes FechaHoraInicioReserva has a value, so .Value throws if it is null.
             Turno.FechaHoraInicioReserva = Turno.FechaHoraInicioReserva.Value.AddSeconds(1);

@@ -156,6 +156,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 userDialogs.HideLoading();
                 await userDialogs.AlertAsync(ex.Message);
+                await navigationService.Close(this);
             }
             catch (NoInternetException)
             {
@@ -167,6 +168,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 userDialogs.HideLoading();
                 await userDialogs.AlertAsync("Error desconocido");
+                await navigationService.Close(this);
             }
         }
 

@@ -225,6 +225,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 userDialogs.HideLoading();
                 await userDialogs.AlertAsync(bx.Message);
+                await navigationService.Close(this);
 
             }
             catch (NoInternetException nex)
@@ -239,6 +240,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 userDialogs.HideLoading();
                 await userDialogs.AlertAsync("Error desconocido");
+                await navigationService.Close(this);
             }
         }
 
