@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using PhoneStandIn;
 using RalraVan.Gestion.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -86,17 +85,12 @@ namespace RalraVan.Gestion.Tests
             await using var session = await Open<CurrentAccountView>("Cuenta corriente");
             Assert.Equal(Statement, await Rows());
 
-            DeviceStandIn.NetworkAccess = NetworkAccess.None;
-            try
+            await AppSession.Offline(async () =>
             {
                 await TapIcon("ic_back");
                 await Open<CurrentAccountView>(session, "Cuenta corriente");
                 Assert.Equal(Statement, await Rows());
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
 
             await ClosesItsLoadingWhenTheServerFails<CurrentAccountView>(session, "Cuenta corriente");
         }
@@ -140,16 +134,11 @@ namespace RalraVan.Gestion.Tests
             Assert.DoesNotContain("~ ", await DownloadPdf());
             Assert.EndsWith("RalraVan Gestión: El archivo no está disponible", AppSession.Dialogs);
 
-            DeviceStandIn.NetworkAccess = NetworkAccess.None;
-            try
+            await AppSession.Offline(async () =>
             {
                 Assert.DoesNotContain("~ ", await DownloadPdf());
                 Assert.EndsWith("RalraVan Gestión: Sin conexión, intente nuevamente más tarde", AppSession.Dialogs);
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
         }
 
         [Fact]

@@ -77,6 +77,20 @@ namespace RalraVan.Gestion.Tests
         public static Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel =>
             Phone.OnMainThread(() => Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<TViewModel>());
 
+        /// <summary>Runs the steps with the phone offline, and puts it back online after them.</summary>
+        public static async Task Offline(Func<Task> steps)
+        {
+            DeviceStandIn.NetworkAccess = NetworkAccess.None;
+            try
+            {
+                await steps();
+            }
+            finally
+            {
+                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
+            }
+        }
+
         /// <summary>The phone's back button.</summary>
         public static Task Back() => Phone.OnMainThread(() => Application.Current.MainPage.SendBackButtonPressed());
 

@@ -8,7 +8,6 @@ using RalraVan.Gestion.Core.Models;
 using RalraVan.Gestion.Core.Repositories;
 using RalraVan.Gestion.Core.ViewModels;
 using RalraVan.Gestion.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -333,16 +332,11 @@ namespace RalraVan.Gestion.Tests
         {
             await using var session = await AppSession.StartAsync(login: true);
             await SaveNewOrder("Para enviar", "CAB-012");
-            DeviceStandIn.NetworkAccess = NetworkAccess.None;
-            try
+            await AppSession.Offline(async () =>
             {
                 await Tap("CONFIRMAR");
                 Assert.Contains("! Alert: RalraVan Gestión: Sin conexión, intente nuevamente más tarde", await Screen());
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
             Assert.Contains("No enviado", await Screen());
 
             lock (session.Store)

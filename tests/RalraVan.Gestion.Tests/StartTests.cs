@@ -6,7 +6,6 @@ using PhoneStandIn;
 using RalraVan.Gestion.Core.Repositories;
 using RalraVan.Gestion.Core.SecureRepository;
 using RalraVan.Gestion.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -74,19 +73,14 @@ namespace RalraVan.Gestion.Tests
         public async Task OfflineStartWithAKeptLoginOpensMainAndSyncsFromTheDevice()
         {
             await using var session = await AppSession.StartAsync(login: true);
-            DeviceStandIn.NetworkAccess = NetworkAccess.None;
-            try
+            await AppSession.Offline(async () =>
             {
                 await session.Restart();
                 await AppSession.Shown<HomeView>();
                 await ShellTests.OpenMenu("Sincronizar");
                 Assert.Equal("RalraVan Gestión: Sincronización exitosa", AppSession.Dialogs);
                 Assert.Equal(6, (await Mvx.IoCProvider.Resolve<IProductRepository>().GetAllProducts()).Count);
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
         }
     }
 }

@@ -7,7 +7,6 @@ using PhoneStandIn;
 using Plugin.Media;
 using RalraVan.Gestion.UI.FormsVideoLibrary;
 using RalraVan.Gestion.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -107,17 +106,12 @@ namespace RalraVan.Gestion.Tests
             Assert.Equal(Mp4, File.ReadAllBytes(player.Source.File));
             Assert.Equal(2, (await AppSession.Rows()).Length);
 
-            try
+            await AppSession.Offline(async () =>
             {
-                DeviceStandIn.NetworkAccess = NetworkAccess.None;
                 await Save();
                 Assert.Equal("Sin conexión, intente nuevamente más tarde", AppSession.LastAlert);
                 await AppSession.Shown<TicketRequestView>();
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
             await Save();
             await AppSession.Shown<MyTicketsView>();
             await Phone.WaitUntil(() => Phone.Notifications.Values.Contains(("Carga completa", "Su imagen se subió correctamente")));
@@ -183,17 +177,12 @@ namespace RalraVan.Gestion.Tests
             await AppSession.Open<MyTicketsView>("Mis tickets");
             Assert.Equal(new[] { "1002", "1001", "950" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
             await AppSession.Back();
-            try
+            await AppSession.Offline(async () =>
             {
-                DeviceStandIn.NetworkAccess = NetworkAccess.None;
                 session.Store.Clients.Values.ToList().ForEach(c => c.Novelties.Clear());
                 await AppSession.Open<MyTicketsView>("Mis tickets");
                 Assert.Equal(new[] { "1002", "1001", "950" }, (await AppSession.Rows()).Select(r => r.Split(' ')[2]));
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
             await Phone.Tap(await Phone.FindText("Cambio de impresora fiscal"));
             await AppSession.Shown<TicketDetailsView>();
             // The same row opens again.

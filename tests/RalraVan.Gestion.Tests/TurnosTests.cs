@@ -9,7 +9,6 @@ using PhoneStandIn;
 using RalraVan.Gestion.Backend;
 using RalraVan.Gestion.Core.ViewModels.Turnos;
 using RalraVan.Gestion.UI.Views;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 using Xunit;
@@ -175,16 +174,11 @@ namespace RalraVan.Gestion.Tests
             await Phone.WaitSettled();
             Assert.Equal("Desea cancelar su reserva?", UserDialogs.Instance.Shown.Last(d => d.Kind == DialogKind.Confirm).Message);
             Assert.NotNull(Stored(session, TipoCalendarioEnum.BOTADO));
-            DeviceStandIn.NetworkAccess = NetworkAccess.None;
-            try
+            await AppSession.Offline(async () =>
             {
                 await Back();
                 await Phone.WaitSettled();
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
             Assert.Equal("Sin conexión, intente nuevamente más tarde", AppSession.LastAlert);
             Assert.False(UserDialogs.Instance.IsLoading);
             var countdown = await Phone.Find<Label>(l => Phone.TextOf(l)?.StartsWith("Tiempo restante") == true);
@@ -281,16 +275,11 @@ namespace RalraVan.Gestion.Tests
         public async Task MyTurnosOfflineAlertsAndCloses()
         {
             await using var session = await Start();
-            DeviceStandIn.NetworkAccess = NetworkAccess.None;
-            try
+            await AppSession.Offline(async () =>
             {
                 await AppSession.Navigate<MisTurnosViewModel>();
                 await Phone.WaitSettled();
-            }
-            finally
-            {
-                DeviceStandIn.NetworkAccess = NetworkAccess.Internet;
-            }
+            });
             Assert.Equal("Sin conexión, intente nuevamente más tarde", AppSession.LastAlert);
             Assert.IsType<HomeView>(await Phone.OnMainThread(() => Phone.ShownPages().Single()));
         }
