@@ -1,5 +1,6 @@
 using Acr.UserDialogs;
 using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
 using RalraVan.Gestion.Core.Commands;
 using RalraVan.Gestion.Core.Services;
 using Xamarin.Essentials;
@@ -81,6 +82,24 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             this.navigationService = navigationService;
             this.userDialogs = userDialogs;
             this.turnosService = turnosService;
+        }
+    }
+
+    /// <summary>
+    /// Variant for screens opened with a navigation parameter of type T.
+    /// </summary>
+    public abstract class TurnosBaseViewModel<T> : TurnosBaseViewModel, IMvxViewModel<T>
+    {
+        /// <summary>
+        /// Each derived screen receives its parameter here before it is shown.
+        /// </summary>
+        public abstract void Prepare(T parameter);
+
+        protected TurnosBaseViewModel(
+            IMvxNavigationService navigationService,
+            IUserDialogs userDialogs,
+            ITurnosService turnosService) : base(navigationService, userDialogs, turnosService)
+        {
         }
     }
 }
