@@ -11,7 +11,7 @@ namespace RalraVan.Gestion.Core.ApiClients
             new Dictionary<string, Func<Response, Task<bool>>>();
 
         /// <summary>
-        /// A null response counts as handled. Every code in ErrorCodes needs a registered handler
+        /// A null response returns true, so the caller goes on to its default error message. Every code in ErrorCodes needs a registered handler
         /// or this throws. An empty list returns true.
         /// </summary>
         public async Task<bool> HandleErrorCodesAsync(Response response)

@@ -24,7 +24,6 @@ namespace RalraVan.Gestion.Core.ApiClients
                 MaxResponseContentBufferSize = Int32.MaxValue,
             };
 
-            Instance = this;
             // ChangeUrl reads these two fields from Instance to rebuild the handler chain for the
             // new address.
             this.appSettings = appSettings;

@@ -8,6 +8,6 @@ namespace RalraVan.Gestion.Core.Helpers
     /// </summary>
     public interface ISQLiteMigrationHelper
     {
-        Task GetGbConnection(SQLiteAsyncConnection connection);
+        Task InitializeDatabase(SQLiteAsyncConnection connection);
     }
 }

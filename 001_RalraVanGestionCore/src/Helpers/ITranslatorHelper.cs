@@ -5,6 +5,6 @@ namespace RalraVan.Gestion.Core.Helpers
     /// </summary>
     public interface ITranslatorHelper
     {
-        string GetString(string text);
+        string GetString(string key);
     }
 }

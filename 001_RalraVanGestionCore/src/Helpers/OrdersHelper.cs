@@ -43,19 +43,19 @@ namespace RalraVan.Gestion.Core.Helpers
 
             var products = new List<Product>();
             var dbProducts = await GetProductsFromDb();
-            foreach (var product in ordersShoppingList)
+            foreach (var trolleyItem in ordersShoppingList)
             {
                 // Catalogue fields are copied from the stored product with the same code; an item
                 // whose code is no longer in the stored catalogue keeps their defaults.
-                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == product.ItemCode) ?? new Product();
+                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == trolleyItem.ItemCode) ?? new Product();
 
                 products.Add(new Product
                 {
-                    Amount = product.ItemAmount,
-                    ProductId = product.ItemCode,
-                    ProductName = product.ItemName,
-                    SellPrice = (float)product.ItemPrice,
-                    Stock = product.ItemStock,
+                    Amount = trolleyItem.ItemAmount,
+                    ProductId = trolleyItem.ItemCode,
+                    ProductName = trolleyItem.ItemName,
+                    SellPrice = trolleyItem.ItemPrice,
+                    Stock = trolleyItem.ItemStock,
                     Changeable = currentDBProduct.Changeable,
                     IsBonifiable = currentDBProduct.IsBonifiable,
                     CompanyId = currentDBProduct.CompanyId,
@@ -65,22 +65,22 @@ namespace RalraVan.Gestion.Core.Helpers
                     Id = currentDBProduct.Id,
                 });
             }
-            foreach (var product in ordersShoppingList)
+            foreach (var trolleyItem in ordersShoppingList)
             {
                 // Every trolley item becomes an order line, including zero amounts; Order is the
                 // item's position in the list.
                 orderProducts.Add(new OrderProduct
                 {
-                    Amount = (decimal)product.ItemAmount,
+                    Amount = (decimal)trolleyItem.ItemAmount,
                     BonusAmount = 0,
                     BonusNote = string.Empty,
                     ChangeAmount = 0,
                     Discount = 0,
                     ExchangeNote = string.Empty,
-                    Order = ordersShoppingList.IndexOf(product),
-                    Price = (decimal)product.ItemPrice,
+                    Order = ordersShoppingList.IndexOf(trolleyItem),
+                    Price = (decimal)trolleyItem.ItemPrice,
                     PriceListId = -1,
-                    ProductId = product.ItemCode
+                    ProductId = trolleyItem.ItemCode
                 });
             }
 
@@ -133,21 +133,21 @@ namespace RalraVan.Gestion.Core.Helpers
             var orderList = dbOrdersLists.FirstOrDefault(o => o.OrderDate == ordersListItemViewModel.ItemOrerDate);
             // Only the first order of the list is edited; any further orders are dropped when
             // OrderList is replaced.
-            var ordersToList = ordersListItemViewModel.ItemOrdersList.FirstOrDefault();
+            var editedOrder = ordersListItemViewModel.ItemOrdersList.FirstOrDefault();
 
             var products = new List<Product>();
             var dbProducts = await GetProductsFromDb();
-            foreach (var product in ordersShoppingList)
+            foreach (var trolleyItem in ordersShoppingList)
             {
-                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == product.ItemCode) ?? new Product();
+                var currentDBProduct = dbProducts.FirstOrDefault(p => p.ProductId == trolleyItem.ItemCode) ?? new Product();
 
                 products.Add(new Product
                 {
-                    Amount = product.ItemAmount,
-                    ProductId = product.ItemCode,
-                    ProductName = product.ItemName,
-                    SellPrice = (float)product.ItemPrice,
-                    Stock = product.ItemStock,
+                    Amount = trolleyItem.ItemAmount,
+                    ProductId = trolleyItem.ItemCode,
+                    ProductName = trolleyItem.ItemName,
+                    SellPrice = trolleyItem.ItemPrice,
+                    Stock = trolleyItem.ItemStock,
                     Changeable = currentDBProduct.Changeable,
                     IsBonifiable = currentDBProduct.IsBonifiable,
                     CompanyId = currentDBProduct.CompanyId,
@@ -179,27 +179,27 @@ namespace RalraVan.Gestion.Core.Helpers
 
             // The edited order gets a new date, which also becomes the list date used for the
             // lookup next time.
-            ordersToList.OrderDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            ordersToList.Remark = remarks;
-            ordersToList.WebSubmissionDate = $"{DateTime.Now}";
-            ordersToList.OrderProducts = orderProducts;
+            editedOrder.OrderDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            editedOrder.Remark = remarks;
+            editedOrder.WebSubmissionDate = $"{DateTime.Now}";
+            editedOrder.OrderProducts = orderProducts;
 
             var orders = new List<Order>
             {
-                ordersToList
+                editedOrder
             };
 
             orderList.OrderList = orders;
             orderList.CurrentShoppingTrolley = products;
             orderList.Status = false;
-            orderList.AmountOfOrders = ordersToList.OrderProducts.Count();
-            orderList.OrderDate = DateTime.Parse(ordersToList.OrderDate);
+            orderList.AmountOfOrders = editedOrder.OrderProducts.Count();
+            orderList.OrderDate = DateTime.Parse(editedOrder.OrderDate);
             orderList.OrdersRemarks = remarks;
             orderList.TotalAmount = totalAmount;
 
             // Updating the list with children writes only its orders' links, so the edited order
             // is written itself.
-            await orderRepository.UpdateOrderAsync(ordersToList);
+            await orderRepository.UpdateOrderAsync(editedOrder);
             await ordersListRepository.UpdateOrdersListWithChildrenAsync(orderList);
         }
 

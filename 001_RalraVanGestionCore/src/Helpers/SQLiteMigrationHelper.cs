@@ -9,7 +9,7 @@ namespace RalraVan.Gestion.Core.Helpers
     {
         const int LAST_DATABASE_VERSION = 1;
 
-        public async Task GetGbConnection(SQLiteAsyncConnection connection)
+        public async Task InitializeDatabase(SQLiteAsyncConnection connection)
         {
             // AutoIncPK makes integer primary keys auto-increment; tables that already exist are
             // not dropped.
@@ -28,10 +28,9 @@ namespace RalraVan.Gestion.Core.Helpers
         public async Task UpgradeDatabaseIfNecessary(SQLiteAsyncConnection connection)
         {
             var dbVersion = await GetDatabaseVersion(connection);
-            if (dbVersion < 1)
+            if (dbVersion < LAST_DATABASE_VERSION)
             {
-                var upgradedDbVerison = dbVersion + 1;
-                await SetDatabaseToVersion(connection, 1);
+                await SetDatabaseToVersion(connection, LAST_DATABASE_VERSION);
             }
         }
 

@@ -37,15 +37,15 @@ namespace RalraVan.Gestion.Core.Providers
         /// </summary>
         public async Task<bool> LoginUserAsync(AuthenticationRequest authenticationRequest)
         {
-            var authenticationReponse = await ExecuteRequest(() => GetRestServiceFor<IAuthenticationApi>().LoginUserAsync(authenticationRequest)).ConfigureAwait(false);
+            var authenticationResponse = await ExecuteRequest(() => GetRestServiceFor<IAuthenticationApi>().LoginUserAsync(authenticationRequest)).ConfigureAwait(false);
 
             // Token and client code are written before IsLoggedIn is set, so a logged-in flag
             // never precedes stored credentials. A response without Data throws after the token is
             // already saved.
-            await secureStorageRepository.SetUserToken(authenticationReponse.Token);
-            await secureStorageRepository.SetUserCode(authenticationReponse.Data.ClientCode);
+            await secureStorageRepository.SetUserToken(authenticationResponse.Token);
+            await secureStorageRepository.SetUserCode(authenticationResponse.Data.ClientCode);
             appSettings.IsLoggedIn = true;
-            appSettings.Username = authenticationReponse.Data.ClientName;
+            appSettings.Username = authenticationResponse.Data.ClientName;
 
             return true;
         }

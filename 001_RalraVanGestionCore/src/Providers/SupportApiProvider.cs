@@ -41,7 +41,7 @@ namespace RalraVan.Gestion.Core.Providers
 
         public async Task<List<SupportPending>> GetSupportPendingsAsync()
         {
-            return (await GetSupportNoveltiesAsync().ConfigureAwait(false)).Where(x => x.NoveltyTypeId == "PENDIENTE").Select(x => new SupportPending(x)).ToList();
+            return (await GetSupportNoveltiesAsync().ConfigureAwait(false)).Where(x => x.NoveltyTypeId == SupportPending.NoveltyType).Select(x => new SupportPending(x)).ToList();
         }
 
         public async Task<List<SupportNovelty>> GetSupportNoveltiesAsync()

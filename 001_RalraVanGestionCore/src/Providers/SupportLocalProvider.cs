@@ -18,22 +18,18 @@ namespace RalraVan.Gestion.Core.Providers
 
         readonly ISupportNoveltyStateRepository supportNoveltyStateRepository;
 
-        /// <summary>
-        /// Despite the field name, this is the novelty repository. It backs ticket reads, pending
-        /// reads and novelty persistence.
-        /// </summary>
-        readonly ISupportNoveltyRepository supportTicketRepository;
+        readonly ISupportNoveltyRepository supportNoveltyRepository;
 
         public SupportLocalProvider
             (
             ISupportNoveltyCategoryRepository supportNoveltyCategoryRepository,
             ISupportNoveltyStateRepository supportNoveltyStateRepository,
-            ISupportNoveltyRepository supportTicketRepository
+            ISupportNoveltyRepository supportNoveltyRepository
             )
         {
             this.supportNoveltyCategoryRepository = supportNoveltyCategoryRepository;
             this.supportNoveltyStateRepository = supportNoveltyStateRepository;
-            this.supportTicketRepository = supportTicketRepository;
+            this.supportNoveltyRepository = supportNoveltyRepository;
         }
 
         public Task<List<SupportNoveltyCategory>> GetSupportNoveltyCategoriesAsync()
@@ -65,7 +61,7 @@ namespace RalraVan.Gestion.Core.Providers
         /// </summary>
         public Task<List<SupportNovelty>> PersistSupportNoveltiesAsync(IEnumerable<SupportNovelty> supportNovelties)
         {
-            return supportTicketRepository.PersistSupportNoveltiesAsync(supportNovelties);
+            return supportNoveltyRepository.PersistSupportNoveltiesAsync(supportNovelties);
         }
 
         /// <summary>
@@ -90,8 +86,8 @@ namespace RalraVan.Gestion.Core.Providers
 
         Task<List<SupportNoveltyState>> GetSupportNoveltyStatesFromDb() => supportNoveltyStateRepository.GetAllNoveltyStates();
 
-        Task<List<SupportTicket>> GetSupportTicketsFromDb() => supportTicketRepository.GetAllSupportTickets();
+        Task<List<SupportTicket>> GetSupportTicketsFromDb() => supportNoveltyRepository.GetAllSupportTickets();
 
-        Task<List<SupportPending>> GetSupportPendingsFromDb() => supportTicketRepository.GetAllSupportPendings();
+        Task<List<SupportPending>> GetSupportPendingsFromDb() => supportNoveltyRepository.GetAllSupportPendings();
     }
 }

@@ -25,35 +25,31 @@ namespace RalraVan.Gestion.Core.Providers
         {
             // ConfigureAwait(false) means the code after this await does not resume on the
             // captured UI context. Callers that touch UI state must marshal back to it themselves.
-            var destinos = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerDestinos())
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerDestinos())
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return destinos;
         }
 
         public async Task<List<CalendarioEstado>> ObtenerCalendariosHabilitados()
         {
-            var calendarios = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerCalendariosHabilitados())
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerCalendariosHabilitados())
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return calendarios;
         }
 
         public async Task<List<Embarcacion>> ObtenerEmbarcaciones()
         {
-            var embarcaciones = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerEmbarcaciones())
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerEmbarcaciones())
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return embarcaciones;
         }
 
         public async Task<InfoCalendario> ObtenerInfoCalendario(string embarcacionId, System.DateTime fecha, TipoCalendarioEnum tipoCalendario)
         {
             // A null embarcacionId selects the overload without a boat id. An empty string is not
             // null, so it goes to the boat-specific overload.
-            var infoCalendario = embarcacionId is null
+            return embarcacionId is null
                 ? await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerInfoCalendario(fecha, tipoCalendario))
                                 .ConfigureAwait(continueOnCapturedContext: false)
                 : await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerInfoCalendario(embarcacionId, fecha, tipoCalendario))
                                 .ConfigureAwait(continueOnCapturedContext: false);
-            return infoCalendario;
         }
 
         /// <summary>
@@ -61,9 +57,8 @@ namespace RalraVan.Gestion.Core.Providers
         /// </summary>
         public async Task<Turno> CrearReservaTemporal(CrearReservaTemporalRequest request)
         {
-            var turno = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CrearReservaTemporal(request))
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CrearReservaTemporal(request))
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return turno;
         }
 
         /// <summary>
@@ -71,44 +66,38 @@ namespace RalraVan.Gestion.Core.Providers
         /// </summary>
         public async Task<bool> CancelarReservaTemporal(string reservaTemporalId)
         {
-            var result = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CancelarReservaTemporal(reservaTemporalId))
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CancelarReservaTemporal(reservaTemporalId))
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return result;
         }
 
         public async Task<Turno> ConfirmarTurno(ConfirmarTurnoRequest request)
         {
-            var turno = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ConfirmarTurno(request))
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ConfirmarTurno(request))
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return turno;
         }
 
         public async Task<List<Turno>> ObtenerMisTurnos()
         {
-            var misTurnos = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerMisTurnos())
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().ObtenerMisTurnos())
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return misTurnos;
         }
 
         public async Task<bool> CancelarTurno(string turnoId)
         {
-            var result = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CancelarTurno(turnoId))
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CancelarTurno(turnoId))
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return result;
         }
 
         public async Task<Turno> CrearTurnoMantenimiento(CrearTurnoMantenimientoRequest request)
         {
-            var turno = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CrearTurnoMantenimiento(request))
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CrearTurnoMantenimiento(request))
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return turno;
         }
 
         public async Task<Turno> CrearTurnoGenerico(CrearTurnoGenericoRequest request)
         {
-            var turno = await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CrearTurnoGenerico(request))
+            return await ExecuteRequest(() => GetRestServiceFor<ITurnosApi>().CrearTurnoGenerico(request))
                 .ConfigureAwait(continueOnCapturedContext: false);
-            return turno;
         }
     }
 }

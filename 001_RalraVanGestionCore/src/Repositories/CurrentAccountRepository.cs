@@ -24,9 +24,7 @@ namespace RalraVan.Gestion.Core.Repositories
         /// Loads rows without their children.
         /// </summary>
         public async Task<List<CurrentAccount>> GetAllCurrentAccounts()
-            => (await this.adapter.Connection.Table<CurrentAccount>().ToListAsync().ConfigureAwait(false))
-                .Select(ca => ca)
-                .ToList();
+            => await this.adapter.Connection.Table<CurrentAccount>().ToListAsync().ConfigureAwait(false);
 
         /// <summary>
         /// Returns null when no account has this Id. Children are not loaded.

@@ -9,8 +9,8 @@ namespace RalraVan.Gestion.Core.Repositories
     public interface IProductShopingItemsListRepository : ISQLiteRepository<ProductShopingItemsList>
     {
        Task<ProductShopingItemsList> GetItemAsync();
-       Task PersistItemAsync(ProductShopingItemsList productListTest);
-       Task UpdateItemAsync(ProductShopingItemsList productListTest);
+       Task PersistItemAsync(ProductShopingItemsList productList);
+       Task UpdateItemAsync(ProductShopingItemsList productList);
        Task DeleteItemAsync();
     }
 }

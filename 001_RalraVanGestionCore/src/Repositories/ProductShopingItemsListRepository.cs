@@ -25,31 +25,31 @@ namespace RalraVan.Gestion.Core.Repositories
         /// </summary>
         public async Task<ProductShopingItemsList> GetItemAsync()
         {
-            var productListsTest = await adapter.Connection.Table<ProductShopingItemsList>().ToListAsync().ConfigureAwait(false);
+            var productLists = await adapter.Connection.Table<ProductShopingItemsList>().ToListAsync().ConfigureAwait(false);
 
-            foreach (var productList in productListsTest)
+            foreach (var productList in productLists)
                 await this.adapter.Connection.GetChildrenAsync(productList, recursive: true).ConfigureAwait(false);
 
-            return productListsTest.FirstOrDefault();
+            return productLists.FirstOrDefault();
         }
 
         /// <summary>
         /// A plain insert, so a second item with the same key makes the transaction fail.
         /// </summary>
-        public async Task PersistItemAsync(ProductShopingItemsList productListTest)
+        public async Task PersistItemAsync(ProductShopingItemsList productList)
         {
             await this.adapter.Connection.RunInTransactionAsync(conn =>
-                conn.InsertWithChildren(productListTest, true)
+                conn.InsertWithChildren(productList, true)
             ).ConfigureAwait(false);
         }
 
         /// <summary>
         /// Updates the item and its relationship links, but not the children's own columns.
         /// </summary>
-        public async Task UpdateItemAsync(ProductShopingItemsList productListTest)
+        public async Task UpdateItemAsync(ProductShopingItemsList productList)
         {
             await this.adapter.Connection.RunInTransactionAsync(con =>
-                con.UpdateWithChildren(productListTest)
+                con.UpdateWithChildren(productList)
             ).ConfigureAwait(false);
         }
 

@@ -30,7 +30,7 @@ namespace RalraVan.Gestion.Core.Repositories
 
         private async Task InitializeAsync()
         {
-            await this.sqliteMigrationHelper.GetGbConnection(Connection);
+            await this.sqliteMigrationHelper.InitializeDatabase(Connection);
         }
 
         public async Task DropTablesAsync()

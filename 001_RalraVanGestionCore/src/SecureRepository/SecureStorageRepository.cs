@@ -25,7 +25,7 @@ namespace RalraVan.Gestion.Core.SecureRepository
             IMvxJsonConverter jsonConverter = Mvx.IoCProvider.Resolve<IMvxJsonConverter>();
 
             var jsonObject = await SecureStorage.GetAsync(key).ConfigureAwait(false);
-            return jsonConverter.DeserializeObject<object>(jsonObject) ?? null;
+            return jsonConverter.DeserializeObject<object>(jsonObject);
         }
 
         private async Task SetValue(string key, object value)

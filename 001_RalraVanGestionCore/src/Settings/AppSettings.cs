@@ -88,13 +88,9 @@ namespace RalraVan.Gestion.Core.Settings
             Xamarin.Essentials.Preferences.Clear();
         }
 
-        /// <summary>
-        /// The argument is the preference key to remove, such as nameof(Username), and not a stored
-        /// value.
-        /// </summary>
-        public void ClearValue(string value)
+        public void ClearValue(string key)
         {
-            Xamarin.Essentials.Preferences.Remove(value);
+            Xamarin.Essentials.Preferences.Remove(key);
         }
     }
 }

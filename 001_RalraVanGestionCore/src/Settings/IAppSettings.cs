@@ -36,6 +36,6 @@ namespace RalraVan.Gestion.Core.Settings
         /// Wipes all stored settings, unlike ClearValue which removes one key.
         /// </summary>
         void Clear();
-        void ClearValue(string value);
+        void ClearValue(string key);
     }
 }

@@ -28,12 +28,12 @@ namespace RalraVan.Gestion.Core.Repositories.Implementations
 
         public async Task<List<SupportPending>> GetAllSupportPendings()
         {
-            return (await adapter.Connection.Table<SupportNovelty>().Where(x => x.NoveltyTypeId == "PENDIENTE").ToListAsync().ConfigureAwait(false)).Select(x => new SupportPending(x)).ToList();
+            return (await adapter.Connection.Table<SupportNovelty>().Where(x => x.NoveltyTypeId == SupportPending.NoveltyType).ToListAsync().ConfigureAwait(false)).Select(x => new SupportPending(x)).ToList();
         }
 
         public async Task<List<SupportNovelty>> GetAllSupportNovelties()
         {
-            return (await adapter.Connection.Table<SupportNovelty>().ToListAsync().ConfigureAwait(false)).ToList();
+            return await adapter.Connection.Table<SupportNovelty>().ToListAsync().ConfigureAwait(false);
         }
 
         public async Task<SupportTicket> GetSupportTicketById(int id)

@@ -18,11 +18,11 @@ namespace RalraVan.Gestion.Core.Services.Implementations
         }
 
         /// <summary>
-        /// Expects nameIndex and sureNameIndex in 0..9, since each array holds ten entries;
+        /// Expects nameIndex and surnameIndex in 0..9, since each array holds ten entries;
         /// anything else throws IndexOutOfRangeException. A genderIndex of exactly 1 selects men,
         /// and any other value selects women.
         /// </summary>
-        private string GetRandomName(int genderIndex, int nameIndex, int sureNameIndex)
+        private string GetRandomName(int genderIndex, int nameIndex, int surnameIndex)
         {
             var men = new[]{
                 "Santiago","Mateo","Juan","Matías","Nicolás","Benjamín","Pedro","Tomás","Thiago","Santino"
@@ -30,14 +30,14 @@ namespace RalraVan.Gestion.Core.Services.Implementations
             var women = new[]{
                 "Sofía","María","Lucía","Martina","Catalina","Elena","Emilia","Valentina","Paula","Zoe"
             };
-            var sureNames = new[]{
+            var surnames = new[]{
                 "Rodríguez","Gonzales","Gomez","Fernandez","Lopez","Diaz","Martinez","Romero","Sanchez","Garcia"
             };
 
             var name = genderIndex == 1
                 ? men[nameIndex]
                 : women[nameIndex];
-            return $"{name} {sureNames[sureNameIndex]}";
+            return $"{name} {surnames[surnameIndex]}";
         }
 
         /// <summary>
@@ -55,13 +55,13 @@ namespace RalraVan.Gestion.Core.Services.Implementations
                 {
                     var genderIndex = rnd.Next(0, 2);
                     var nameIndex = rnd.Next(0, 10);
-                    var surenameIndex = rnd.Next(0, 10);
-                    var name = GetRandomName(genderIndex, nameIndex, surenameIndex);
+                    var surnameIndex = rnd.Next(0, 10);
+                    var name = GetRandomName(genderIndex, nameIndex, surnameIndex);
                     return new AccountUser
                     {
                         AccountId = 1234,
                         UserId = x,
-                        Nombre = GetRandomName(genderIndex, nameIndex, surenameIndex),
+                        Nombre = GetRandomName(genderIndex, nameIndex, surnameIndex),
                         Email = $"{string.Join(".", name.Split(' '))}@gmail.com",
                         Celular = "341123123",
                         ActiveStatus = true
