@@ -726,7 +726,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 ClearCurrentAccountFilter();
 
                 // With no type selected, every row stays.
-                var fiteredCurrentAccounts = CurrentAccounts.ToList();
+                var filteredCurrentAccounts = CurrentAccounts.ToList();
 
                 if (VoucherTypeFilterSelected != null)
                 {
@@ -736,11 +736,11 @@ namespace RalraVan.Gestion.Core.ViewModels
                     // The other two options drop every row with a negative TransmitterCenter. Any
                     // value other than the first two is treated as the third option.
                     if (VoucherTypeFilterSelected == translatorHelper.GetString("VoucherGetAll"))
-                        fiteredCurrentAccounts = CurrentAccounts.Where(ca => ca.VoucherTypeId != "SALDOINICIAL" || ca.TransmitterCenter < 0).ToList();
+                        filteredCurrentAccounts = CurrentAccounts.Where(ca => ca.VoucherTypeId != "SALDOINICIAL" || ca.TransmitterCenter < 0).ToList();
                     else if (VoucherTypeFilterSelected == translatorHelper.GetString("VoucherRecordbookYes"))
-                        fiteredCurrentAccounts = CurrentAccounts.Where(ca => ca.RecordBook && !(ca.TransmitterCenter < 0)).ToList();
+                        filteredCurrentAccounts = CurrentAccounts.Where(ca => ca.RecordBook && !(ca.TransmitterCenter < 0)).ToList();
                     else
-                        fiteredCurrentAccounts = CurrentAccounts.Where(ca => !ca.RecordBook && !(ca.TransmitterCenter < 0)).ToList();
+                        filteredCurrentAccounts = CurrentAccounts.Where(ca => !ca.RecordBook && !(ca.TransmitterCenter < 0)).ToList();
                 }
 
                 if (FilterDate)
@@ -750,15 +750,15 @@ namespace RalraVan.Gestion.Core.ViewModels
                     // ends are inclusive. Example: from 1 March to 3 March keeps rows on 1, 2 and
                     // 3 March at any time of day.
                     if (VoucherTypeFilterSelected != null)
-                        fiteredCurrentAccounts = FromDate.Date == ToDate.Date ? fiteredCurrentAccounts.Where(ca => ca.Date.Date == FromDate.Date).ToList() : fiteredCurrentAccounts.Where(ca => ca.Date.Date >= FromDate.Date && ca.Date.Date <= ToDate.Date).ToList();
+                        filteredCurrentAccounts = FromDate.Date == ToDate.Date ? filteredCurrentAccounts.Where(ca => ca.Date.Date == FromDate.Date).ToList() : filteredCurrentAccounts.Where(ca => ca.Date.Date >= FromDate.Date && ca.Date.Date <= ToDate.Date).ToList();
                     else
-                        fiteredCurrentAccounts = FromDate.Date == ToDate.Date ? CurrentAccounts.Where(ca => ca.Date.Date == FromDate.Date).ToList() : CurrentAccounts.Where(ca => ca.Date.Date >= FromDate.Date && ca.Date.Date <= ToDate.Date).ToList();
+                        filteredCurrentAccounts = FromDate.Date == ToDate.Date ? CurrentAccounts.Where(ca => ca.Date.Date == FromDate.Date).ToList() : CurrentAccounts.Where(ca => ca.Date.Date >= FromDate.Date && ca.Date.Date <= ToDate.Date).ToList();
                 }
 
                 // The balance restarts at zero for the filtered rows, so the balance shown is
                 // relative to the visible movements only, not the true account balance.
                 decimal balance = 0;
-                foreach (CurrentAccount account in fiteredCurrentAccounts)
+                foreach (CurrentAccount account in filteredCurrentAccounts)
                 {
                     account.Balance = balance + account.Debit - account.Assets;
                     balance = account.Balance;
@@ -767,7 +767,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // The collection is cleared and refilled in place rather than replaced, so bound
                 // views keep the same ObservableCollection instance.
                 CurrentAccounts.Clear();
-                CurrentAccounts.AddRange(fiteredCurrentAccounts);
+                CurrentAccounts.AddRange(filteredCurrentAccounts);
                 await RaisePropertyChanged(() => CurrentAccounts);
             }
         }
@@ -799,18 +799,18 @@ namespace RalraVan.Gestion.Core.ViewModels
         private async Task<bool> CheckStoragePermission()
         {
             var storageReadStatus = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
-            var storageWriteRead = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
+            var storageWriteStatus = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
 
             // If either permission is missing, both are requested again. The result reflects the
             // statuses after the request, not the earlier check.
-            if (storageReadStatus != PermissionStatus.Granted || storageWriteRead != PermissionStatus.Granted)
+            if (storageReadStatus != PermissionStatus.Granted || storageWriteStatus != PermissionStatus.Granted)
             {
                 storageReadStatus = await Permissions.RequestAsync<Permissions.StorageRead>();
-                storageWriteRead = await Permissions.RequestAsync<Permissions.StorageWrite>();
+                storageWriteStatus = await Permissions.RequestAsync<Permissions.StorageWrite>();
             }
 
             // Both read and write must be granted. A partial grant counts as refused.
-            return storageReadStatus == PermissionStatus.Granted && storageWriteRead == PermissionStatus.Granted;
+            return storageReadStatus == PermissionStatus.Granted && storageWriteStatus == PermissionStatus.Granted;
         }
 
         /// <summary>

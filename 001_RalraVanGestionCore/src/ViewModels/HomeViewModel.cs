@@ -459,11 +459,11 @@ namespace RalraVan.Gestion.Core.ViewModels
         /// title with no match yields null, and Remove(null) then returns false without changing
         /// the list.
         /// </summary>
-        private void RemoveItemsByConfig(IEnumerable<string> menuItems)
+        private void RemoveItemsByConfig(IEnumerable<string> titlesToRemove)
         {
-            foreach (var menuItem in menuItems)
+            foreach (var title in titlesToRemove)
             {
-                MenuItems.Remove(MenuItems.FirstOrDefault(mi => mi.Title == menuItem));
+                MenuItems.Remove(MenuItems.FirstOrDefault(mi => mi.Title == title));
             }
         }
     }

@@ -277,11 +277,11 @@ namespace RalraVan.Gestion.Core.ViewModels
 
 			// The company code is an int but the request carries it as text, for example 42
 			// becomes "42".
-			int companyId = EnabledCompanySelected.CompanyCode;
+			int companyCode = EnabledCompanySelected.CompanyCode;
 			
 			AuthenticationRequest request = new AuthenticationRequest
 			{
-				CompanyCode = companyId.ToString(),
+				CompanyCode = companyCode.ToString(),
 				Username = Username,
 				Password = Password,
 			};

@@ -77,14 +77,14 @@ namespace RalraVan.Gestion.Core.ViewModels
 			Username = this.appSettings.Username;
             // These labels are removed right after the list is built, so the appointment entries
             // never show in the menu.
-            var menuItementsToRemove = new List<string>
+            var menuItemsToRemove = new List<string>
             {
              //Ocultar TurnoItems
                this.translatorHelper.GetString("NewAppointment"),
                this.translatorHelper.GetString("MyAppointments"),
             };
 
-            RemoveMenuItemByConfig(menuItementsToRemove);
+            RemoveMenuItemByConfig(menuItemsToRemove);
 		}
 
 		#endregion
@@ -158,12 +158,12 @@ namespace RalraVan.Gestion.Core.ViewModels
 		protected override void InitializeCommands()
 		{
 			base.InitializeCommands();
-			MasterItemSelectedCommand = new SandboxedCommand<MasterDetailItem>(async i => await MasterItemSelected(i));
+			MasterItemSelectedCommand = new SandboxedCommand<MasterDetailItem>(async item => await MasterItemSelected(item));
 		}
 
-		private async Task MasterItemSelected(MasterDetailItem i)
+		private async Task MasterItemSelected(MasterDetailItem item)
 		{
-			if (i == null)
+			if (item == null)
 			{
 				return;
 			}
@@ -174,7 +174,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
 			// Sync and CloseSession are found by comparing the label with the current translation;
 			// two items sharing a label would both take that branch.
-			if (i.LabelText.Equals(translatorHelper.GetString("Sync")))
+			if (item.LabelText.Equals(translatorHelper.GetString("Sync")))
 			{
 				userDialogs.ShowLoading(translatorHelper.GetString("SynchronizingPleaseWait"));
 				await syncHelper.Sync();
@@ -190,7 +190,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
 			// After a Sync item this check fails, and execution falls through to close the drawer
 			// and navigate to the item's TargetType.
-			if (i.LabelText.Equals(translatorHelper.GetString("CloseSession")))
+			if (item.LabelText.Equals(translatorHelper.GetString("CloseSession")))
 			{
 				if (!await userDialogs.ConfirmAsync(
 					translatorHelper.GetString("DoYouReallyWantToCloseSession"),
@@ -226,7 +226,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 			// Raising the interaction lets the view close the drawer before the chosen page is
 			// shown.
 			openCloseDrawerInteraction.Raise();
-			await navigationService.Navigate(i.TargetType);
+			await navigationService.Navigate(item.TargetType);
 		}
 
 		private void RemoveMenuItemByConfig(IEnumerable<string> menuItems)

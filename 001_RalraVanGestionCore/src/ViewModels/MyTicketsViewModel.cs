@@ -439,12 +439,12 @@ namespace RalraVan.Gestion.Core.ViewModels
 
             try
             {
-                var supportTicketsInDb = await supportTicketsService.GetSupportTicketsAsync();
+                var supportTickets = await supportTicketsService.GetSupportTicketsAsync();
 
                 // Displayed list is sorted newest first, but allTickets keeps the service order;
                 // ClearTicketsFilter sorts again when restoring.
-                MyTickets.AddRange(supportTicketsInDb.OrderByDescending(t => t.NoveltyDate));
-                allTickets = supportTicketsInDb;
+                MyTickets.AddRange(supportTickets.OrderByDescending(t => t.NoveltyDate));
+                allTickets = supportTickets;
 
                 var categories = await GetSupportCategoriesFromDb();
 
@@ -498,11 +498,11 @@ namespace RalraVan.Gestion.Core.ViewModels
                 // last filtered view.
                 ClearTicketsFilter();
 
-                List<SupportTicket> ticketByDescription = null;
+                List<SupportTicket> filteredTickets = null;
 
                 if (!string.IsNullOrEmpty(DescriptionDetailFilter))
                 {
-                    ticketByDescription = MultiWordFilter(DescriptionDetailFilter);
+                    filteredTickets = MultiWordFilter(DescriptionDetailFilter);
                 }
 
                 if (SupportCategorySelected != null)
@@ -511,13 +511,13 @@ namespace RalraVan.Gestion.Core.ViewModels
                     {
                         // "All" category keeps the word matches, or takes the full list when no
                         // words were given.
-                        ticketByDescription = ticketByDescription == null ? MyTickets.ToList() : ticketByDescription.ToList();
+                        filteredTickets = filteredTickets == null ? MyTickets.ToList() : filteredTickets.ToList();
                     }
                     else
                     {
                         // Category is matched by name, not by id, with a case-sensitive
                         // comparison.
-                        ticketByDescription = ticketByDescription != null ? ticketByDescription.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList() : MyTickets.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList();
+                        filteredTickets = filteredTickets != null ? filteredTickets.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList() : MyTickets.Where(sc => sc.NoveltyCategoryName == SupportCategorySelected.NoveltyCategoryName).ToList();
                     }
                 }
 
@@ -525,13 +525,13 @@ namespace RalraVan.Gestion.Core.ViewModels
                 {
                     if (SupportStateSelected.NoveltyStateId == 0)
                     {
-                        ticketByDescription = ticketByDescription == null ? MyTickets.ToList() : ticketByDescription.ToList();
+                        filteredTickets = filteredTickets == null ? MyTickets.ToList() : filteredTickets.ToList();
                     }
                     else
                     {
                         // State names are compared case-insensitively through ToLower; a ticket
                         // with a null state name would throw here.
-                        ticketByDescription = ticketByDescription != null ? ticketByDescription.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList() : MyTickets.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList();
+                        filteredTickets = filteredTickets != null ? filteredTickets.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList() : MyTickets.Where(cs => cs.NoveltyStateName.ToLower() == SupportStateSelected.NoveltyStateName.ToLower()).ToList();
                     }
                 }
 
@@ -541,20 +541,20 @@ namespace RalraVan.Gestion.Core.ViewModels
                     // if that result is empty; otherwise the full list. Bounds are inclusive by calendar
                     // day: from 3rd to 5th keeps tickets on the 3rd, 4th and 5th. If From is later
                     // than To, nothing matches.
-                    ticketByDescription = ticketByDescription != null
-                        ? FromDate.Date == ToDate.Date ? ticketByDescription.Where(mt => mt.NoveltyDate.Date == FromDate.Date).ToList() : ticketByDescription.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList()
+                    filteredTickets = filteredTickets != null
+                        ? FromDate.Date == ToDate.Date ? filteredTickets.Where(mt => mt.NoveltyDate.Date == FromDate.Date).ToList() : filteredTickets.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList()
                         : FromDate.Date == ToDate.Date ? MyTickets.Where(mt => mt.NoveltyDate.Date == FromDate.Date).ToList() : MyTickets.Where(mt => mt.NoveltyDate.Date >= FromDate.Date && mt.NoveltyDate.Date <= ToDate.Date).ToList();
                 }
 
                 // With no filter set at all, the list shows every ticket.
-                if (ticketByDescription == null)
+                if (filteredTickets == null)
                 {
-                    ticketByDescription = MyTickets.ToList();
+                    filteredTickets = MyTickets.ToList();
                 }
 
                 MyTickets.Clear();
 
-                MyTickets.AddRange(ticketByDescription.OrderByDescending(ft => ft.NoveltyDate));
+                MyTickets.AddRange(filteredTickets.OrderByDescending(ft => ft.NoveltyDate));
                 await RaisePropertyChanged(() => MyTickets);
             }
         }
@@ -607,10 +607,8 @@ namespace RalraVan.Gestion.Core.ViewModels
             var words = wordsToSearch.ToLower().Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
 #pragma warning disable CA1310 // Specify StringComparison
-            var productsFiltered = MyTickets.Where(a => words.All(mt => a.Description.ToLower().Contains(mt) || a.Remarks.ToLower().Contains(mt)));
+            return MyTickets.Where(a => words.All(mt => a.Description.ToLower().Contains(mt) || a.Remarks.ToLower().Contains(mt))).ToList();
 #pragma warning restore CA1310 // Specify StringComparison
-
-            return productsFiltered.ToList();
         }
 
         private Task<List<SupportNoveltyCategory>> GetSupportCategoriesFromDb() => supportNoveltyCategoryRepository.GetAllSupportNoveltyCategories();

@@ -310,7 +310,7 @@ namespace RalraVan.Gestion.Core.ViewModels
         private Task EditPricelessItem()
         {
             var dialogs = Mvx.IoCProvider.Resolve<IUserDialogs>();
-            var result = dialogs.Alert(translatorHelper.GetString("YouCantEditThisItemBecauseItHasntPrice"), translatorHelper.GetString("ApplicationName"), translatorHelper.GetString("Ok"));
+            dialogs.Alert(translatorHelper.GetString("YouCantEditThisItemBecauseItHasntPrice"), translatorHelper.GetString("ApplicationName"), translatorHelper.GetString("Ok"));
             return Task.CompletedTask;
         }
 
@@ -325,9 +325,8 @@ namespace RalraVan.Gestion.Core.ViewModels
                 ItemAmount += 1;
                 ItemTotalPrice = ItemPrice * ItemAmount;
 
-                // Not a copy: the row's own Product is mutated and then stored in the cart list.
-                var productToAdd = product;
-                productToAdd.Amount = ItemAmount;
+                // The row's own Product is mutated and then stored in the cart list.
+                product.Amount = ItemAmount;
 
                 // With no stored cart, or a cart without a product list, the on-screen amount still
                 // changes but nothing is saved.
@@ -335,9 +334,9 @@ namespace RalraVan.Gestion.Core.ViewModels
                 {
                     // Any existing entry with this ProductId is removed first, so the cart holds at
                     // most one entry per product after the add.
-                    if (productShopingItemsList.Products.Any(p => p.ProductId == productToAdd.ProductId))
+                    if (productShopingItemsList.Products.Any(p => p.ProductId == product.ProductId))
                     {
-                        var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToAdd.ProductId).FirstOrDefault();
+                        var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == product.ProductId).FirstOrDefault();
 
                         if (itemToRemove != null)
                         {
@@ -346,7 +345,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                     }
                     // The entry is re-added at the end of the list, so a changed product moves to the
                     // end of the cart's order.
-                    productShopingItemsList.Products.Add(productToAdd);
+                    productShopingItemsList.Products.Add(product);
                     await productShopingItemsListRepository.UpdateItemAsync(productShopingItemsList);
                 }
             }
@@ -370,13 +369,12 @@ namespace RalraVan.Gestion.Core.ViewModels
                     ItemAmount -= 1;
                     ItemTotalPrice = ItemPrice * ItemAmount;
 
-                    var productToRemove = product;
-                    productToRemove.Amount = ItemAmount;
+                    product.Amount = ItemAmount;
                     if (productShopingItemsList != null && productShopingItemsList.Products != null)
                     {
-                        if (productShopingItemsList.Products.Any(p => p.ProductId == productToRemove.ProductId))
+                        if (productShopingItemsList.Products.Any(p => p.ProductId == product.ProductId))
                         {
-                            var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToRemove.ProductId).FirstOrDefault();
+                            var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == product.ProductId).FirstOrDefault();
 
                             if (itemToRemove != null)
                             {
@@ -388,7 +386,7 @@ namespace RalraVan.Gestion.Core.ViewModels
                         // so the cart holds no zero-quantity entries.
                         if (ItemAmount > 0)
                         {
-                            productShopingItemsList.Products.Add(productToRemove);
+                            productShopingItemsList.Products.Add(product);
                         }
                         await productShopingItemsListRepository.UpdateItemAsync(productShopingItemsList);
                     }
@@ -419,23 +417,22 @@ namespace RalraVan.Gestion.Core.ViewModels
                 ItemAmount = float.Parse(amount);
                 ItemTotalPrice = ItemPrice * ItemAmount;
 
-                var productToAdd = product;
-                productToAdd.Amount = ItemAmount;
+                product.Amount = ItemAmount;
 
                 if (productShopingItemsList != null && productShopingItemsList.Products != null)
                 {
-                    if (productShopingItemsList.Products.Any(p => p.ProductId == productToAdd.ProductId))
+                    if (productShopingItemsList.Products.Any(p => p.ProductId == product.ProductId))
                     {
                         // First() cannot throw here, because the Any check above guarantees a
                         // match.
-                        var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == productToAdd.ProductId).First();
+                        var itemToRemove = productShopingItemsList.Products.Where(p => p.ProductId == product.ProductId).First();
 
                         if (itemToRemove != null)
                         {
                             productShopingItemsList.Products.Remove(itemToRemove);
                         }
                     }
-                    productShopingItemsList.Products.Add(productToAdd);
+                    productShopingItemsList.Products.Add(product);
                     await productShopingItemsListRepository.UpdateItemAsync(productShopingItemsList);
                 }
             }

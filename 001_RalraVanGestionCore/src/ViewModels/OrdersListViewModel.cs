@@ -533,11 +533,11 @@ namespace RalraVan.Gestion.Core.ViewModels
             foreach (var product in orderToSend.ItemShoppingTrolleyOrders)
             {
                 // Products missing from the current catalogue are skipped without a warning.
-                var productPrice = products.FirstOrDefault(p => p.ProductId == product.ProductId);
+                var catalogueProduct = products.FirstOrDefault(p => p.ProductId == product.ProductId);
 
-                if (productPrice != null)
+                if (catalogueProduct != null)
                 {
-                    if (product.SellPrice != productPrice.SellPrice)
+                    if (product.SellPrice != catalogueProduct.SellPrice)
                     {
                         InvokeOnMainThread(() =>
                         {
@@ -550,11 +550,9 @@ namespace RalraVan.Gestion.Core.ViewModels
                 }
             }
 
-            var orderLists = orderToSend.ItemOrdersList;
-
             // Local state is marked as sent only after the post returns. If the post throws,
             // neither the items nor the stored order are flagged.
-            await accountService.PostOrderAsync(orderLists);
+            await accountService.PostOrderAsync(orderToSend.ItemOrdersList);
             orderToSend.ItemStatus = true;
 
             // The visible item and its master-copy counterpart can be different instances, so

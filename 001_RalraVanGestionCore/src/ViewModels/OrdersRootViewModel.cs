@@ -63,7 +63,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         #region Overrides
 
-        #region ABaseViewModel
+        #region BaseViewModel
 
         /// <summary>
         /// With a null argument the flags stay false, so ShowInitialViewModels takes the branch
@@ -124,7 +124,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         #endregion
 
-        #region Commands Fucntions
+        #region Commands Functions
 
         /// <summary>
         /// New or edited orders also get the product picker; any other mode shows only the trolley

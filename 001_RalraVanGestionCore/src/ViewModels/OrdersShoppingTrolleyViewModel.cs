@@ -79,7 +79,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         #region Overrides
 
-        #region ABaseViewModel
+        #region BaseViewModel
 
         public override void Prepare(OrdersShoppingTrolleyViewModelArgs parameter)
         {
@@ -92,7 +92,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         #endregion
 
-        #region BaseVewModel
+        #region BaseViewModel
         public override void ViewCreated()
         {
             ViewAppearing();

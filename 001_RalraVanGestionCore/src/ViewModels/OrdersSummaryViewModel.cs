@@ -79,7 +79,7 @@ namespace RalraVan.Gestion.Core.ViewModels
 
         #region Overrides
 
-        #region ABaseViewModel
+        #region BaseViewModel
 
         public override void Prepare(OrdersSummaryViewModelArgs parameter)
         {

@@ -217,16 +217,16 @@ namespace RalraVan.Gestion.Core.ViewModels.Security
         {
             // Cleared first so matches from an earlier filter do not remain.
             AccountUsers.Clear();
-            var filteredSupplier = new List<AccountUser>();
+            var filteredAccountUsers = new List<AccountUser>();
 
             // Null or empty text shows all users in load order; only a filtered result is sorted
             // by name, Z to A.
             if (!string.IsNullOrEmpty(AccountUserNameFilter))
             {
                 //  filtering using multiple words
-                filteredSupplier = MultiWordFilter(unfilteredAccountUserCollection, AccountUserNameFilter);
+                filteredAccountUsers = MultiWordFilter(unfilteredAccountUserCollection, AccountUserNameFilter);
 
-                AccountUsers.AddRange(filteredSupplier.OrderByDescending(ft => ft.Nombre));
+                AccountUsers.AddRange(filteredAccountUsers.OrderByDescending(ft => ft.Nombre));
             }
             else
                 AccountUsers.AddRange(unfilteredAccountUserCollection);

@@ -348,8 +348,6 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             // day.
             Turno.FechaHoraHasta = null;
 
-            var _ = FechaRegreso;
-
             userDialogs.ShowLoading(Strings.PleaseWait);
 
             await Task.Delay(200);

@@ -212,12 +212,10 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             HorariosHastaDisponibles.Clear();
             HorarioDesde = null;
 
-            var fecha = Fecha;
             userDialogs.ShowLoading(Strings.PleaseWait);
             try
             {
-                // The first argument is null because generic calendars are not tied to a boat. The
-                // local copy of Fecha above is not used; the property is read again here.
+                // The first argument is null because generic calendars are not tied to a boat.
                 InfoCalendario = await turnosService.ObtenerInfoCalendario(null, Fecha, TipoCalendario);
                 HorariosDesdeDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
 

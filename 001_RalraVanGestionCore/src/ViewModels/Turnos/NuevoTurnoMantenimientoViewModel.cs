@@ -254,7 +254,6 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             HorariosHastaDisponibles.Clear();
             HorarioDesde = null;
 
-            var fecha = Fecha;
             // Both time lists have already been cleared, so deselecting a boat leaves them empty.
             // The service types keep their previous values in that case.
             if (Embarcacion == null)
