@@ -130,7 +130,7 @@ namespace RalraVan.Gestion.Core.Helpers
             // The stored list is found by matching its OrderDate to the item's date; if none
             // matches, orderList is null and the assignments below throw. Two lists saved at the
             // same moment cannot be told apart.
-            var orderList = dbOrdersLists.FirstOrDefault(o => o.OrderDate == ordersListItemViewModel.ItemOrerDate);
+            var orderList = dbOrdersLists.FirstOrDefault(o => o.OrderDate == ordersListItemViewModel.ItemOrderDate);
             // Only the first order of the list is edited; any further orders are dropped when
             // OrderList is replaced.
             var editedOrder = ordersListItemViewModel.ItemOrdersList.FirstOrDefault();

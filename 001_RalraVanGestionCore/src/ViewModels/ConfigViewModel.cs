@@ -30,7 +30,7 @@ namespace RalraVan.Gestion.Core.ViewModels
         private string appVersion;
         private int amountOfCompletedTicketsDays;
         private SandboxedCommand saveChangesCommand;
-        private SandboxedCommand copyToClipboardCommad;
+        private SandboxedCommand copyToClipboardCommand;
 
         public ConfigViewModel(IAppSettings appSettings, ITranslatorHelper translatorHelper, IUserDialogs userDialogs)
         {
@@ -48,7 +48,7 @@ namespace RalraVan.Gestion.Core.ViewModels
             base.InitializeCommands();
 
             SaveChangesCommand = new SandboxedCommand(() => SaveChanges());
-            CopyToClipboardCommad = new SandboxedCommand(() => CopyToClipboard());
+            CopyToClipboardCommand = new SandboxedCommand(() => CopyToClipboard());
         }
 
         /// <summary>
@@ -122,15 +122,15 @@ namespace RalraVan.Gestion.Core.ViewModels
             }
         }
 
-        public SandboxedCommand CopyToClipboardCommad
+        public SandboxedCommand CopyToClipboardCommand
         {
-            get => copyToClipboardCommad;
+            get => copyToClipboardCommand;
             private set
             {
-                if (Equals(copyToClipboardCommad, value))
+                if (Equals(copyToClipboardCommand, value))
                     return;
 
-                copyToClipboardCommad = value;
+                copyToClipboardCommand = value;
                 RaisePropertyChanged();
             }
         }

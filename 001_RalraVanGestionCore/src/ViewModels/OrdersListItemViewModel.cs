@@ -116,14 +116,14 @@ namespace RalraVan.Gestion.Core.ViewModels
         }
 
         
-        public DateTime ItemOrerDate
+        public DateTime ItemOrderDate
         {
             get { return itemOrerDate; }
             set
             {
                 if (DateTime.Equals(itemOrerDate, value)) return;
                 itemOrerDate = value;
-                RaisePropertyChanged(() => ItemOrerDate);
+                RaisePropertyChanged(() => ItemOrderDate);
             }
         }
 
@@ -192,7 +192,7 @@ namespace RalraVan.Gestion.Core.ViewModels
             ItemOrderRemarks = ordersList.OrdersRemarks;
             ItemTotalAmount = ordersList.TotalAmount;
             ItemAmountOfOrders = ordersList.AmountOfOrders;
-            ItemOrerDate = ordersList.OrderDate;
+            ItemOrderDate = ordersList.OrderDate;
             ItemOrdersList = ordersList.OrderList;
             ItemShoppingTrolleyOrders = ordersList.CurrentShoppingTrolley;
         }

@@ -398,14 +398,14 @@ namespace RalraVan.Gestion.Core.ViewModels
             {
                 if (OrdersListStateFilterSelected != null)
                 {
-                    filtered = filtered.Where(ol => ol.ItemOrerDate.Date >= FromDate.Date &&
-                                                    ol.ItemOrerDate.Date <= ToDate.Date).ToList();
+                    filtered = filtered.Where(ol => ol.ItemOrderDate.Date >= FromDate.Date &&
+                                                    ol.ItemOrderDate.Date <= ToDate.Date).ToList();
                 }
                 else
                 {
                     // With no state selected, the date range is applied to every order.
-                    filtered = OrdersLists.Where(ol => ol.ItemOrerDate.Date >= FromDate.Date &&
-                                                       ol.ItemOrerDate.Date <= ToDate.Date).ToList();
+                    filtered = OrdersLists.Where(ol => ol.ItemOrderDate.Date >= FromDate.Date &&
+                                                       ol.ItemOrderDate.Date <= ToDate.Date).ToList();
                 }
             }
 

@@ -356,7 +356,7 @@ namespace RalraVan.Gestion.Core.ViewModels
         /// <summary>
         /// The view subscribes here to be told when a recorded video is ready to show.
         /// </summary>
-        public IMvxInteraction ShowVideoInteracion { get { return this.showVideoInteraction; } }
+        public IMvxInteraction ShowVideoInteraction { get { return this.showVideoInteraction; } }
         private MvxInteraction showVideoInteraction = new MvxInteraction();
 
 

@@ -36,7 +36,7 @@ namespace RalraVan.Gestion.UI.Views
         {
             base.OnAppearing();
             var set = this.CreateBindingSet<TicketRequestView, TicketRequestViewModel>();
-            set.Bind(this).For(v => v.ShowVideoInteraction).To(vm => vm.ShowVideoInteracion);
+            set.Bind(this).For(v => v.ShowVideoInteraction).To(vm => vm.ShowVideoInteraction);
             set.Apply();
         }
 

@@ -36,18 +36,18 @@ namespace RalraVan.Gestion.UI.Components.Turnos
             set => SetValue(PlaceholderTextProperty, value);
         }
 
-        public static readonly BindableProperty MaxLenghtProperty =
+        public static readonly BindableProperty MaxLengthProperty =
             BindableProperty.Create(
-            propertyName: "MaxLenght",
+            propertyName: "MaxLength",
             returnType: typeof(int),
             declaringType: typeof(CustomEntryComponent),
             defaultValue: int.MaxValue,
             propertyChanged: (bindable, oldVal, newVal) => ((CustomEntryComponent)bindable).customEntry.MaxLength = (int)newVal);
 
-        public int MaxLenght
+        public int MaxLength
         {
-            get => (int)GetValue(MaxLenghtProperty);
-            set => SetValue(MaxLenghtProperty, value);
+            get => (int)GetValue(MaxLengthProperty);
+            set => SetValue(MaxLengthProperty, value);
         }
 
         public static readonly BindableProperty KeyboardProperty =
