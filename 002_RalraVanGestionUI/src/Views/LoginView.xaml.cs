@@ -1,5 +1,4 @@
 using MvvmCross.Forms.Presenters.Attributes;
-using RalraVan.Gestion.Core.Commands;
 using RalraVan.Gestion.Core.Resources;
 using RalraVan.Gestion.Core.ViewModels;
 using RalraVan.Gestion.UI.Components;
@@ -26,7 +25,7 @@ namespace RalraVan.Gestion.UI.Views
             count++;
             if (count >= 3)
             {
-                ((SandboxedCommand)ViewModel.OpenHiddenOptionsCommand).Execute(null);
+                ViewModel.OpenHiddenOptionsCommand.Execute(null);
                 // Reset after opening so the next three taps are needed again.
                 count = 0;
             }

@@ -1,5 +1,4 @@
 using MvvmCross.Forms.Presenters.Attributes;
-using RalraVan.Gestion.Core.Commands;
 using RalraVan.Gestion.Core.ViewModels;
 
 namespace RalraVan.Gestion.UI.Views
@@ -23,7 +22,7 @@ namespace RalraVan.Gestion.UI.Views
             // the method cannot be called from the constructor, since we need a ViewModel first
             if (firstTime)
             {
-                ((SandboxedCommand)ViewModel.InitializeViewModelsCommand).Execute(null);
+                ViewModel.InitializeViewModelsCommand.Execute(null);
 
                 // Cleared only after Execute returns, so an exception leaves it true and the next
                 // set retries.

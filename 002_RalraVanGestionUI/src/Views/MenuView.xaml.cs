@@ -6,7 +6,6 @@ using System;
 
 using MvvmCross;
 using MvvmCross.ViewModels;
-using RalraVan.Gestion.Core.Commands;
 using MvvmCross.Binding.BindingContext;
 using Xamarin.Essentials;
 
@@ -72,7 +71,7 @@ namespace RalraVan.Gestion.UI.Views
             count++;
             if (count >= 3)
             {
-                ((SandboxedCommand)ViewModel.OpenHiddenOptionsCommand).Execute(null);
+                ViewModel.OpenHiddenOptionsCommand.Execute(null);
                 count = 0;
             }
         }

@@ -59,7 +59,7 @@ namespace RalraVan.Gestion.UI.Views
         Label editProductTotalPrice;
         Label editProductStock;
         /// <summary>
-        /// Its command parameter is bound to the quantity entry's text. The Tapped handler only
+        /// Its command parameter is bound to the quantity entry's text. The Tapped handler also
         /// hides the edit popup.
         /// </summary>
         TapGestureRecognizer editProductTapGesture;
@@ -739,13 +739,13 @@ namespace RalraVan.Gestion.UI.Views
                 }
                 else
                 {
-                    var selectedItem = (OrderProductItemViewModel)e?.PreviousSelection.Except(e.CurrentSelection).FirstOrDefault();
-                    if (selectedItem != null)
+                    var deselectedItem = (OrderProductItemViewModel)e?.PreviousSelection.Except(e.CurrentSelection).FirstOrDefault();
+                    if (deselectedItem != null)
                     {
-                        selectedItem.IsSelected = false;
+                        deselectedItem.IsSelected = false;
                         // The product is removed by ItemCode rather than by reference. If no entry
                         // matches, Remove gets null and the list is unchanged.
-                        var productToRemove = selectedProducts.FirstOrDefault(i => i.ItemCode == selectedItem.ItemCode);
+                        var productToRemove = selectedProducts.FirstOrDefault(i => i.ItemCode == deselectedItem.ItemCode);
                         selectedProducts.Remove(productToRemove);
                     }
                 }
@@ -814,10 +814,10 @@ namespace RalraVan.Gestion.UI.Views
 
         void HandleMultiSelectMode(object sender, EventArgs e)
         {
-            EnableMultiSelectMode();
+            ToggleMultiSelectMode();
         }
 
-        void EnableMultiSelectMode()
+        void ToggleMultiSelectMode()
         {
             if (collection.SelectionMode == SelectionMode.Multiple)
             {
@@ -911,7 +911,7 @@ namespace RalraVan.Gestion.UI.Views
             editMultiproducts.IsVisible = false;
             // IsSelected has just been cleared on every product, so this call finds no selection
             // and only switches back to single mode and hides the checkboxes.
-            EnableMultiSelectMode();
+            ToggleMultiSelectMode();
             // This is cleared after the mode switch so the next multiple selection starts with an
             // empty group.
             selectedProducts.Clear();
@@ -919,23 +919,5 @@ namespace RalraVan.Gestion.UI.Views
             editMultiProductQuantity.Text = string.Empty;
             keyboardDismissalHandler.DismissKeyboard();
         }
-    }
-
-    /// <summary>
-    /// The product row of OrdersProductsView.xaml. The page keeps one as the factory of the
-    /// rows; the image tap goes to the page's ProductDetails_Tapped.
-    /// </summary>
-    public partial class ProductItemTemplate : Grid
-    {
-        internal OrdersProductsView root;
-
-        public ProductItemTemplate()
-        {
-            InitializeComponent();
-        }
-
-        internal object LoadDataTemplate() => new ProductItemTemplate { root = root };
-
-        void ProductDetails_Tapped(object sender, EventArgs e) => root.ProductDetails_Tapped(sender, e);
     }
 }

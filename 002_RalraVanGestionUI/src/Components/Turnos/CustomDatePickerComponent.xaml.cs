@@ -19,8 +19,8 @@ namespace RalraVan.Gestion.UI.Components.Turnos
             defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: (bindable, oldVal, newVal) =>
             {
-                var countryComponent = (CustomDatePickerComponent)bindable;
-                countryComponent.customDatePicker.Date = (DateTime)newVal;
+                var customDatePickerComponent = (CustomDatePickerComponent)bindable;
+                customDatePickerComponent.customDatePicker.Date = (DateTime)newVal;
             });
 
         public DateTime Date
