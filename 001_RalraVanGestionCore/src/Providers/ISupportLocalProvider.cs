@@ -12,7 +12,7 @@ namespace RalraVan.Gestion.Core.Providers
     public interface ISupportLocalProvider : ISupportProvider
     {
         Task<List<SupportNoveltyCategory>> PersistSupportNoveltyCategoriesAsync(IEnumerable<SupportNoveltyCategory> supportNoveltyCategories);
-        Task<List<SupportNoveltyState>> PersistSupportNoveltyStateAsync(IEnumerable<SupportNoveltyState> supportNoveltyStates);
+        Task<List<SupportNoveltyState>> PersistSupportNoveltyStatesAsync(IEnumerable<SupportNoveltyState> supportNoveltyStates);
         Task<List<SupportNovelty>> PersistSupportNoveltiesAsync(IEnumerable<SupportNovelty> supportNovelties);
     }
 }

@@ -42,8 +42,8 @@ namespace RalraVan.Gestion.Core.Providers
                   // are stripped before Base64 decoding; for example a body of "QUJD" becomes
                   // QUJD. Invalid Base64 throws FormatException.
                   var response = await ExecuteRequest(() => GetRestServiceFor<IProductsApi>().GetProductsZippedAsync()).ConfigureAwait(false);
-                  var token = response.TrimStart('"').TrimEnd('"');
-                  var rawjson = Convert.FromBase64String(token).Decompress();
+                  var base64 = response.TrimStart('"').TrimEnd('"');
+                  var rawjson = Convert.FromBase64String(base64).Decompress();
 
                   // The decompressed text is parsed here with the same model type the plain
                   // endpoint yields, so both branches persist identical shapes.
@@ -64,8 +64,8 @@ namespace RalraVan.Gestion.Core.Providers
             if (appSettings.GetWorkItemsZipped)
             {
                   var response = await ExecuteRequest(() => GetRestServiceFor<IProductsApi>().GetWorkItemsZippedAsync()).ConfigureAwait(false);
-                  var token = response.TrimStart('"').TrimEnd('"');
-                  var rawjson = Convert.FromBase64String(token).Decompress();
+                  var base64 = response.TrimStart('"').TrimEnd('"');
+                  var rawjson = Convert.FromBase64String(base64).Decompress();
                   workItems = mvxJsonConverter.DeserializeObject<List<WorkItem>>(rawjson);
             }
             else

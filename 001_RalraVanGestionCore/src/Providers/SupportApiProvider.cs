@@ -63,7 +63,7 @@ namespace RalraVan.Gestion.Core.Providers
         {
             var supportNoveltyStates = await ExecuteRequest(() => GetRestServiceFor<ISupportApi>().GetNoveltyStatesAsync()).ConfigureAwait(false);
 
-            return await supportLocalProvider.PersistSupportNoveltyStateAsync(supportNoveltyStates).ConfigureAwait(false);
+            return await supportLocalProvider.PersistSupportNoveltyStatesAsync(supportNoveltyStates).ConfigureAwait(false);
         }
 
         public async Task<SupportModelRequest> PostSupportTicketAsync(SupportModelRequest supportModelRequest)

@@ -43,7 +43,7 @@ namespace RalraVan.Gestion.Core.Providers
 
         public Task<List<SupportNoveltyState>> GetNoveltyStatesAsync() => GetSupportNoveltyStatesFromDb();
 
-        public Task<List<SupportNoveltyState>> PersistSupportNoveltyStateAsync(
+        public Task<List<SupportNoveltyState>> PersistSupportNoveltyStatesAsync(
             IEnumerable<SupportNoveltyState> supportNoveltyStates)
         {
             return supportNoveltyStateRepository.PersistSupportNoveltyStatesAsync(supportNoveltyStates);

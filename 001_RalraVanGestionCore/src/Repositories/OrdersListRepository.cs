@@ -22,12 +22,12 @@ namespace RalraVan.Gestion.Core.Repositories
 
         public async Task<List<OrdersList>> GetAllOrdersLists()
         {
-            var ordersList = await this.adapter.Connection.Table<OrdersList>().ToListAsync().ConfigureAwait(false);
+            var ordersLists = await this.adapter.Connection.Table<OrdersList>().ToListAsync().ConfigureAwait(false);
 
-            foreach (var orderList in ordersList)
+            foreach (var orderList in ordersLists)
                 await this.adapter.Connection.GetChildrenAsync(orderList, true);
 
-            return ordersList;
+            return ordersLists;
         }
 
         /// <summary>
@@ -36,16 +36,16 @@ namespace RalraVan.Gestion.Core.Repositories
         /// </summary>
         public async Task<List<OrdersList>> GetAllOrdersListsByCustomerCode(long customerCode)
         {
-            var ordersList = await this.adapter.Connection.Table<OrdersList>().ToListAsync().ConfigureAwait(false);
+            var ordersLists = await this.adapter.Connection.Table<OrdersList>().ToListAsync().ConfigureAwait(false);
 
-            foreach (var orderList in ordersList)
+            foreach (var orderList in ordersLists)
                 await this.adapter.Connection.GetChildrenAsync(orderList, true);
 
             // A list matches when at least one of its orders has the customer code. A list with no
             // orders never matches.
-            ordersList = ordersList.Where(x => x.OrderList != null && x.OrderList.Any( o => o.CustomerCode == customerCode)).ToList();
+            ordersLists = ordersLists.Where(x => x.OrderList != null && x.OrderList.Any( o => o.CustomerCode == customerCode)).ToList();
 
-            return ordersList;
+            return ordersLists;
         }
 
         /// <summary>

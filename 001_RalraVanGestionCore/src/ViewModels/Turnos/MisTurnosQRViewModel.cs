@@ -22,7 +22,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         }
 
         #region Variables
-        Turno Turno;
+        Turno turno;
         #endregion
 
         #region Properties
@@ -60,11 +60,11 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         #endregion
 
         /// <summary>
-        /// Prepare runs before Initialize, so Turno is set by the time the QR is built.
+        /// Prepare runs before Initialize, so turno is set by the time the QR is built.
         /// </summary>
         public override void Prepare(Turno parameter)
         {
-            Turno = parameter;
+            turno = parameter;
         }
 
         public override async Task Initialize()
@@ -73,12 +73,12 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
 
             // Generate QRCode
             await Task.Delay(1000);
-            QRTurno QR = new QRTurno
+            QRTurno qrTurno = new QRTurno
             {
-                TurnoId = Turno.TurnoId
+                TurnoId = turno.TurnoId
             };
             // Example: an id of "123" gives the text {"TurnoId":"123"}.
-            QRCode = JsonConvert.SerializeObject(QR);
+            QRCode = JsonConvert.SerializeObject(qrTurno);
 
             userDialogs.HideLoading();
         }

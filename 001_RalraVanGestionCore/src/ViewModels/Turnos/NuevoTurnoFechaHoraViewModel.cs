@@ -25,7 +25,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         private DateTime _fecha;
         private Embarcacion _embarcacion;
         private DateTime? _horario;
-        private TipoCalendarioEnum TipoCalendario;
+        private TipoCalendarioEnum _tipoCalendario;
         private InfoCalendario _infoCalendario;
         private ObservableCollection<DateTime> _horariosDisponibles;
         private ObservableCollection<Embarcacion> _embarcaciones;
@@ -131,7 +131,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 navigationService.Close(this);
             }
 
-            TipoCalendario = parameter;
+            _tipoCalendario = parameter;
         }
 
         public override async Task Initialize()
@@ -189,7 +189,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             try
             {
                 InfoCalendario = await turnosService.ObtenerInfoCalendario(Embarcacion.EmbarcacionId, Fecha,
-                    TipoCalendario);
+                    _tipoCalendario);
                 if (fecha == Fecha && embarcacion == Embarcacion)
                     HorariosDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
                 userDialogs.HideLoading();
@@ -228,7 +228,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 {
                     EmbarcacionId = Embarcacion.EmbarcacionId,
                     FechaHoraDesde = Horario.Value,
-                    TipoCalendario = TipoCalendario,
+                    TipoCalendario = _tipoCalendario,
                     TipoServicioId = InfoCalendario.TipoServicios.FirstOrDefault()?.TipoServicioId
                 });
 

@@ -29,7 +29,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         DateTime? _horarioDesde;
         DateTime? _horarioHasta;
 
-        private TipoCalendarioEnum TipoCalendario;
+        private TipoCalendarioEnum _tipoCalendario;
         private InfoCalendario _infoCalendario;
         private ObservableCollection<DateTime> _horariosDesdeDisponibles;
         private ObservableCollection<DateTime> _horariosHastaDisponibles;
@@ -142,7 +142,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             HorariosDesdeDisponibles = new ObservableCollection<DateTime>();
             HorariosHastaDisponibles = new ObservableCollection<DateTime>();
 
-            // This runs before Prepare, so TipoCalendario still holds its default here. The
+            // This runs before Prepare, so _tipoCalendario still holds its default here. The
             // refresh this triggers does nothing unless that default is a defined enum value.
             Fecha = DateTime.Today;
         }
@@ -159,7 +159,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 navigationService.Close(this);
             }
-            TipoCalendario = parameter;
+            _tipoCalendario = parameter;
             ActualizarHorariosDisponibles();
         }
 
@@ -207,7 +207,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         /// </summary>
         private async void ActualizarHorariosDisponibles()
         {
-            if (!Enum.IsDefined(typeof(TipoCalendarioEnum), TipoCalendario)) return;
+            if (!Enum.IsDefined(typeof(TipoCalendarioEnum), _tipoCalendario)) return;
             HorariosDesdeDisponibles.Clear();
             HorariosHastaDisponibles.Clear();
             HorarioDesde = null;
@@ -216,7 +216,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             try
             {
                 // The first argument is null because generic calendars are not tied to a boat.
-                InfoCalendario = await turnosService.ObtenerInfoCalendario(null, Fecha, TipoCalendario);
+                InfoCalendario = await turnosService.ObtenerInfoCalendario(null, Fecha, _tipoCalendario);
                 HorariosDesdeDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
 
                 userDialogs.HideLoading();
@@ -288,7 +288,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 {
                     FechaHoraDesde = HorarioDesde.Value,
                     FechaHoraHasta = HorarioHasta.Value,
-                    TipoCalendario = TipoCalendario
+                    TipoCalendario = _tipoCalendario
                 });
                 // A null response is turned into an exception, so the general catch below shows
                 // its message as the failure alert.

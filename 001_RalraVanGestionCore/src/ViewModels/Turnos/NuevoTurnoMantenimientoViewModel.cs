@@ -29,7 +29,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
         DateTime? _horarioDesde;
         DateTime? _horarioHasta;
 
-        TipoCalendarioEnum TipoCalendario;
+        TipoCalendarioEnum _tipoCalendario;
         private InfoCalendario _infoCalendario;
         private ObservableCollection<DateTime> _horariosDesdeDisponibles;
         private ObservableCollection<DateTime> _horariosHastaDisponibles;
@@ -194,7 +194,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
                 // Close is not awaited and there is no return, so execution continues below.
                 navigationService.Close(this);
             }
-            TipoCalendario = parameter;
+            _tipoCalendario = parameter;
             // No boat is chosen yet at this point, so this only clears the lists.
             ActualizarHorariosDisponibles();
         }
@@ -249,7 +249,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
 
         private async void ActualizarHorariosDisponibles()
         {
-            if (!Enum.IsDefined(typeof(TipoCalendarioEnum), TipoCalendario)) return;
+            if (!Enum.IsDefined(typeof(TipoCalendarioEnum), _tipoCalendario)) return;
             HorariosDesdeDisponibles.Clear();
             HorariosHastaDisponibles.Clear();
             HorarioDesde = null;
@@ -265,7 +265,7 @@ namespace RalraVan.Gestion.Core.ViewModels.Turnos
             {
                 // Uses the boat's id so the server can return times and service types for that
                 // specific boat.
-                InfoCalendario = await turnosService.ObtenerInfoCalendario(Embarcacion.EmbarcacionId, Fecha, TipoCalendario);
+                InfoCalendario = await turnosService.ObtenerInfoCalendario(Embarcacion.EmbarcacionId, Fecha, _tipoCalendario);
                 HorariosDesdeDisponibles.AddRange(InfoCalendario.HorariosDisponibles);
                 // The service types are replaced on each fetch, and the selected TipoServicio is
                 // reset with them, as it may no longer be in the list.
